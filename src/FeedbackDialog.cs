@@ -15,8 +15,8 @@ public class FeedbackDialog : MonoBehaviour
 			&& EMNetworkService.instance.CanReachInternet()) // Only show dialog if you can reach the internet.
 		{
 			EMDialogCreator diaMaker = EMGame.mainGame.GetComponent<EMDialogCreator>();
-			EMModalDialog dialog = diaMaker.CreateDialog("FeedbackEntryDialog");
-			EMDialogQueue.mainQueue.ShowDialog(dialog);
+			EMModalDialog d = diaMaker.CreateDialog("FeedbackEntryDialog");
+			EMDialogQueue.mainQueue.ShowDialog(d);
 		}
 	}
 }

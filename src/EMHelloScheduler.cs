@@ -1,0 +1,10 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class EMHelloScheduler : EMNetworkMessageScheduler
+{
+	public bool useAcceleratedScheduling { get; set; }
+
+}

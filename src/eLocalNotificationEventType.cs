@@ -1,0 +1,4 @@
+public enum eLocalNotificationEventType
+{
+	TRAINING_SUCCESSFUL
+}

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts as a fresh launch of the game on a new device: an empty save folder, no
+/// objects, and the game's singletons gone.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string saveFolder;
+
+	protected GameTest()
+	{
+		Engine.Reset();
+		ResetSingletons();
+		Engine.printLog = false;
+		saveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(saveFolder);
+		Application.persistentDataPath = saveFolder;
+	}
+
+	/// <summary>
+	/// Quits the game; the next start is a relaunch on the same device.
+	/// </summary>
+	protected static void Quit()
+	{
+		Engine.Reset();
+		ResetSingletons();
+	}
+
+	public virtual void Dispose()
+	{
+		Quit();
+		try
+		{
+			Directory.Delete(saveFolder, true);
+		}
+		catch (IOException)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Static fields that hold an instance of their own class (the singletons).
+	/// </summary>
+	private static void ResetSingletons()
+	{
+		foreach (Type type in typeof(EMGame).Assembly.GetTypes())
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (!field.IsInitOnly && !field.IsLiteral && field.FieldType == type)
+				{
+					field.SetValue(null, null);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Starts the game from its first scene and lets it run until the title screen is shown.
+	/// </summary>
+	protected void BootToTitle()
+	{
+		Engine.Start("FrontLoader");
+		Engine.RunSeconds(3f);
+		Assert.Equal("TitleMenu", Application.loadedLevelName);
+	}
+
+	protected static GameObject Find(string path)
+	{
+		return Engine.FindAll(path, false).FirstOrDefault();
+	}
+
+	protected static void Press(string path, string method, string argument = null)
+	{
+		GameObject target = Find(path);
+		Assert.True(target != null, path + " is not on screen");
+		if (argument == null)
+		{
+			target.SendMessage(method);
+		}
+		else
+		{
+			target.SendMessage(method, argument);
+		}
+		Engine.Step();
+	}
+}

@@ -131,6 +131,14 @@ public class OptionsMenu : MonoBehaviour
     EMGame.mainGame.GetComponent<SaveManager>().Save();
   }
   
+  /// <summary>
+  /// Opens the feedback dialog
+  /// </summary>
+  public void OnFeedbackPressed()
+  {
+    EMDialogQueue.mainQueue.ShowDialog(EMGame.mainGame.GetComponent<EMDialogCreator>().CreateDialog("FeedbackDialog"));
+  }
+  
   public void OnRestorePurchasesPressed()
   {
     if ( !EMGame.mainGame.CheckCanAccessNetworkAndShowErrorIfNecessary() )

@@ -1,12 +1,15 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using UnityEngine;
 
+/// <summary>
+/// One answered message of a server reply: its payload strings and its status (negative when the
+/// server refused it). The order number is not read.
+/// </summary>
 public class EMGameServerRequestEnvelope
 {
 	public EMGameServerRequestEnvelope(List<object> payload, int ordinance, int status)
 	{
+		this.payload = payload;
+		this.status = status;
 	}
 
 	public List<object> payload { get; set; }

@@ -249,6 +249,7 @@ public class EMNetworkService
                 EMDialogCreator dialogCreator = EMGame.mainGame.GetComponent<EMDialogCreator>();
                 EMModalDialog dialog = dialogCreator.CreateDialog( "AppUpdateDialog" );
                 EMDialogQueue.mainQueue.ShowDialog(dialog);
+                EMGame.mainGame.GetComponent<GameData>().playerProgression.appUpdateDialogShown = true;
             }
             
             Dictionary<string, object> productsInfo = (Dictionary<string, object>)primaryResponse["ProductsInfo"];

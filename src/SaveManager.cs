@@ -24,6 +24,7 @@ public class SaveManager : MonoBehaviour {
 
         saveDictionary["account"] = account;
         saveDictionary["progression"] = progression;
+        saveDictionary["schedulers"] = new EMSerializableDictionary<string, object>(EMNetworkService.instance.SaveSchedulerData());
 
         Debug.Log ("Saving Game...");
         FileStream file = null;
@@ -78,6 +79,10 @@ public class SaveManager : MonoBehaviour {
                     } else {
                         GetComponent<EMGame>().account = (EMAccount) account;
                         GetComponent<GameData>().playerProgression = (PlayerProgression) progression;
+                    }
+                    object schedulers = null;
+                    if (objectDictionary.dictionary.TryGetValue("schedulers", out schedulers)) {
+                        EMNetworkService.instance.RestoreSchedulerData(((EMSerializableDictionary<string, object>) schedulers).dictionary);
                     }
                     Debug.Log ("Success!");
                     success = true;

@@ -611,7 +611,7 @@ namespace GameServer
 		}
 
 		// Flat pairs [value, name, value, name, ...], e.g. [privateJSON, "private", parsedJSON, "parsed"].
-		private static int UploadSnapshot(Account account, List<string> pay)
+		private int UploadSnapshot(Account account, List<string> pay)
 		{
 			if (pay.Count == 0 || pay.Count % 2 != 0)
 			{
@@ -627,6 +627,7 @@ namespace GameServer
 			for (int i = 0; i < pay.Count; i += 2)
 			{
 				account.mSnapshots[pay[i + 1]] = pay[i];
+				Print("snapshot " + pay[i + 1] + " stored for " + account.DurableName);
 			}
 			account.SnapshotVersion++;
 			return StatusOK;

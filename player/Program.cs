@@ -66,7 +66,7 @@ public static class Program
 				case "quit":
 					return false;
 				case "wait":
-					Engine.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+					Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
 					break;
 				case "pause":
 					Engine.Pause(true);
@@ -98,6 +98,23 @@ public static class Program
 			Console.WriteLine("cannot do that: " + e.Message);
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// Game time passes frame by frame; a frame waits for the network requests under way, as the
+	/// time a request takes passes on a device.
+	/// </summary>
+	private static void Wait(float seconds)
+	{
+		for (int frame = 0; frame < Math.Max(1, (int)Math.Round(seconds * 60f)); frame++)
+		{
+			Stopwatch request = Stopwatch.StartNew();
+			while (Engine.RequestsPending && request.Elapsed.TotalSeconds < 10)
+			{
+				Thread.Sleep(1);
+			}
+			Engine.Step();
+		}
 	}
 
 	/// <summary>

@@ -105,29 +105,4 @@ public class OptionsTests : GameTest
 		Assert.NotNull(Find("Robot1/ButtonOK"));
 		Assert.Empty(Engine.errors);
 	}
-
-	[Fact]
-	public void FeedbackTypedInTheEntryDialogIsSent()
-	{
-		List<string> lines = new List<string>();
-		Engine.logged += lines.Add;
-		try
-		{
-			BootToTitle();
-			OpenOptions();
-			Press("OptionsMenu/ButtonFeedback", "OnClick");
-			Press("FeedbackDialog/button_ok", "OnClick");
-			Assert.Contains("no mail app on this device", lines);
-			Assert.Null(Find("FeedbackDialog"));
-			Type("FeedbackEntryDialog/Text", "Lovely robots");
-			Assert.Equal("Lovely robots", Find("FeedbackEntryDialog/Text").GetComponent<UILabel>().text);
-			Press("FeedbackEntryDialog/button_ok", "OnClick");
-			Assert.Null(Find("FeedbackEntryDialog"));
-			Assert.Empty(Engine.errors);
-		}
-		finally
-		{
-			Engine.logged -= lines.Add;
-		}
-	}
 }

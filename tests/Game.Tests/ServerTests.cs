@@ -172,10 +172,18 @@ public class ServerTests : GameTest
 	}
 
 	[Fact]
-	public void FeedbackGoesOutInChunksOf250()
+	public void FeedbackTypedInOptionsGoesOutInChunksOf250()
 	{
 		Boot();
-		EMNetworkService.instance.SendUserFeedback(new string('a', 250) + new string('b', 250) + new string('c', 100));
+		EMGame.mainGame.GetComponent<EMMenuStack>().ShowMenu("OptionsMenu");
+		Engine.Step();
+		Press("OptionsMenu/ButtonFeedback", "OnClick");
+		Press("FeedbackDialog/button_ok", "OnClick");
+		UIInput input = Find("FeedbackEntryDialog/Text").GetComponentInChildren<UIInput>();
+		input.isSelected = true;
+		input.value = new string('a', 250) + new string('b', 250) + new string('c', 100);
+		input.isSelected = false;
+		Press("FeedbackEntryDialog/button_ok", "OnClick");
 		Run(10);
 		Assert.Equal(new[] { new string('a', 250), new string('b', 250), new string('c', 100) }, ServerAccount().Feedback);
 	}

@@ -17,6 +17,8 @@ public class NetworkServiceManager : MonoBehaviour
 		EMGameServerRequest.titleStamp = settings.StringValue("server_title_stamp");
 		EMGameServerRequest.identityTupleUpdated += OnIdentityTupleUpdated;
 		EMGameServerRequest.maintenanceModeEnabled += OnMaintenanceModeEnabled;
+		EMGameServerRequest.snapshotDownloadRequired += OnSnapshotDownloadRequired;
+		EMGameServerRequest.accessRightsTransferred += OnAccessRightsTransferred;
 
 		EMNetworkService service = EMNetworkService.instance;
 		service.AddScheduler(new EMHelloScheduler());
@@ -31,6 +33,8 @@ public class NetworkServiceManager : MonoBehaviour
 	{
 		EMGameServerRequest.identityTupleUpdated -= OnIdentityTupleUpdated;
 		EMGameServerRequest.maintenanceModeEnabled -= OnMaintenanceModeEnabled;
+		EMGameServerRequest.snapshotDownloadRequired -= OnSnapshotDownloadRequired;
+		EMGameServerRequest.accessRightsTransferred -= OnAccessRightsTransferred;
 	}
 
 	private void Update()
@@ -60,7 +64,24 @@ public class NetworkServiceManager : MonoBehaviour
 		account.ephemeralName = identity.ephemeralName;
 		account.durableName = identity.durableName;
 		account.authenticatorName = identity.authenticatorName;
+		// Kept on the device too, under the e-mail (or "guest"), for TransferMenu to recover the account.
+		string userKey = account.authenticatorName != null ? account.authenticatorName.Replace("mailto:", string.Empty) : "guest";
+		EMPasteboardInterface.SetValue(EMSettings.instance.StringValue("durable_pasteboard") + "." + userKey, account.durableName);
+		EMPasteboardInterface.SetValue(EMSettings.instance.StringValue("ephemeral_pasteboard") + "." + userKey, account.ephemeralName);
 		GetComponent<SaveManager>().Save();
+	}
+
+	private void OnSnapshotDownloadRequired()
+	{
+		EMNetworkService.instance.needSnapshotDownload = true;
+	}
+
+	// Another device holds the account now: this device's name is dropped and the snapshot
+	// scheduler takes over (the download, or the way back to the transfer menu).
+	private void OnAccessRightsTransferred()
+	{
+		EMGame.mainGame.account.ephemeralName = null;
+		EMNetworkService.instance.needSnapshotDownload = true;
 	}
 
 	private void OnMaintenanceModeEnabled()

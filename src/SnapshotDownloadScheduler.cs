@@ -5,7 +5,7 @@ public class SnapshotDownloadScheduler : EMSnapshotDownloadScheduler
 	private EMModalDialog mSnapshotDownloadDialog;
 	
 	/// <summary>
-	/// Pasteboard keys are the setting plus "." plus the authenticator name; durable keys are
+	/// Pasteboard keys are the setting plus "." plus the e-mail of the authenticator; durable keys are
 	/// skipped when there is no name, while ephemeral keys fall back to "guest".
 	/// </summary>
 	protected override void ClearDurableNameFromPasteboard()
@@ -14,7 +14,7 @@ public class SnapshotDownloadScheduler : EMSnapshotDownloadScheduler
 			return;
 		}
 		
-		string pasteboardDurName = EMSettings.instance.StringValue("durable_pasteboard") + "." + EMGame.mainGame.account.authenticatorName;
+		string pasteboardDurName = EMSettings.instance.StringValue("durable_pasteboard") + "." + EMGame.mainGame.account.authenticatorName.Replace("mailto:", string.Empty);
 		EMPasteboardInterface.SetValue(pasteboardDurName, null);
 	}
 	
@@ -25,7 +25,7 @@ public class SnapshotDownloadScheduler : EMSnapshotDownloadScheduler
 			authenticatorName = "guest";
 		}
 		
-		string pasteboardEphName = EMSettings.instance.StringValue("ephemeral_pasteboard") + "." + authenticatorName;
+		string pasteboardEphName = EMSettings.instance.StringValue("ephemeral_pasteboard") + "." + authenticatorName.Replace("mailto:", string.Empty);
 		EMPasteboardInterface.SetValue(pasteboardEphName, null);
 	}
 	
@@ -35,7 +35,7 @@ public class SnapshotDownloadScheduler : EMSnapshotDownloadScheduler
 			return null;
 		}
 		
-		string pasteboardDurName = EMSettings.instance.StringValue("durable_pasteboard") + "." + EMGame.mainGame.account.authenticatorName;
+		string pasteboardDurName = EMSettings.instance.StringValue("durable_pasteboard") + "." + EMGame.mainGame.account.authenticatorName.Replace("mailto:", string.Empty);
 		return EMPasteboardInterface.GetValueFromPasteboard(pasteboardDurName);
 	}
 	
@@ -51,7 +51,7 @@ public class SnapshotDownloadScheduler : EMSnapshotDownloadScheduler
 			authenticatorName = "guest";
 		}
 		
-		string pasteboardEphName = EMSettings.instance.StringValue("ephemeral_pasteboard") + "." + authenticatorName;
+		string pasteboardEphName = EMSettings.instance.StringValue("ephemeral_pasteboard") + "." + authenticatorName.Replace("mailto:", string.Empty);
 		return EMPasteboardInterface.GetValueFromPasteboard(pasteboardEphName);
 	}
 	

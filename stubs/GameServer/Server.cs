@@ -28,7 +28,7 @@ namespace GameServer
 
 		/// <summary>The name of the device that holds the account now (null after a hand-over until the next one).</summary>
 		public string EphemeralName { get; internal set; }
-		/// <summary>The account's lasting name; also sent to the client as its ProfileKey.</summary>
+		/// <summary>The account's lasting name (renewed when it is handed over); also sent to the client as its ProfileKey.</summary>
 		public string DurableName { get; internal set; }
 		/// <summary>The linked e-mail without "mailto:", lower case, or null.</summary>
 		public string Email { get; internal set; }
@@ -520,7 +520,8 @@ namespace GameServer
 			}
 		}
 
-		// The sender gets a new ephemeral name; the old device's name is revoked (answered -28).
+		// The sender gets new names; the old device's are revoked: its ephemeral name is answered
+		// -28 and its durable name is unknown (-23), so it cannot take the account back unasked.
 		private string HandOver(Account account, string type)
 		{
 			if (account.EphemeralName != null)
@@ -528,6 +529,7 @@ namespace GameServer
 				account.mRevokedEphemeralNames.Add(account.EphemeralName);
 			}
 			account.EphemeralName = NewName("eph-");
+			account.DurableName = NewName("dur-");
 			account.ClientType = type;
 			Print("account " + account.DurableName + " handed over to a new device");
 			return account.EphemeralName;

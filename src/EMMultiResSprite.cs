@@ -1,14 +1,19 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// Shows the sprite of its name in the resolution the device uses (EMPlatformSpecificDataManager).
+/// </summary>
 public class EMMultiResSprite : MonoBehaviour
 {
-	public void MarkDirty()
+	public string spriteName;
+
+	void Start()
 	{
+		MarkDirty();
 	}
 
-	public string spriteName { get; set; }
-
+	public void MarkDirty()
+	{
+		GetComponent<SpriteRenderer>().sprite = EMPlatformSpecificDataManager.instance.SpriteWithName(spriteName);
+	}
 }

@@ -45,9 +45,6 @@ public abstract class LevelTest : GameTest
 	protected void Load(string scene, params string[] rows)
 	{
 		BootToTitle();
-		// Marks every achievement as already unlocked, so none fires: the toast that shows one is the
-		// achievements issue's.
-		progression.ImportUnlockedAchievements(-1);
 		Write(scene, rows);
 		EMGame.mainGame.GetComponent<EMSceneTransitioner>().Transition(scene);
 		Engine.RunSeconds(3f);

@@ -29,6 +29,7 @@ public class LevelTests : LevelTest
 
 		Assert.Equal(new List<int> { 1 }, progression.HeartSolutionsForLevel(1, 3));
 		Assert.Equal(4, progression.NumLevelsUnlocked(1));
+		Assert.True(progression.IsAchievementUnlocked(AchievementInfo.Achievement.OwnerOfALonelyHeart));
 		Assert.Equal("UI_Icon_Solution_1Heart_Solved", Find("LevelCompleteMenu/Heart1").GetComponent<UISprite>().spriteName);
 		Assert.Equal("UI_Icon_Solution_1Heart_Unsolved", Find("LevelCompleteMenu/Heart2").GetComponent<UISprite>().spriteName);
 		Assert.NotNull(Find("LevelCompleteMenu/NewSolution"));

@@ -31,6 +31,11 @@ public class LevelCompleteMenu : MonoBehaviour
 			}
 		}
 		newSolution.SetActive(mSimFlowController.newlyUnlockedSolution > 0);
+		// The game's last level, finished for the first time: the to-be-continued dialog, once.
+		if (mSimFlowController.AbsoluteLevelNumber() == 100 && !EMGame.mainGame.GetComponent<GameData>().playerProgression.toBeContinuedDialogShown)
+		{
+			EMDialogQueue.mainQueue.ShowDialog(EMGame.mainGame.GetComponent<EMDialogCreator>().CreateDialog("ToBeContinuedDialog"));
+		}
 	}
 
 	void OnNextPressed()

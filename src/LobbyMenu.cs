@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The Lobby on its "UI Root": a row of pages, chapters 1 to 4 ("Level_N", each with a "Label" and
 /// a "Locked" child) and the credits page, and the menu button. Entering an unlocked chapter opens
-/// its level select.
+/// its level select; pressing a locked one buys it.
 /// </summary>
 public class LobbyMenu : MonoBehaviour
 {
@@ -55,9 +55,21 @@ public class LobbyMenu : MonoBehaviour
 		EnterChapter(chapter);
 	}
 
+	// A locked chapter goes through the hint shop's purchase checks.
 	void OnChapterPressed(GameObject page)
 	{
-		EnterChapter(int.Parse(page.name.Replace("Level_", "")));
+		int chapter = int.Parse(page.name.Replace("Level_", ""));
+		if (EMGame.mainGame.GetComponent<GameData>().playerProgression.IsChapterUnlocked(chapter)) {
+			EnterChapter(chapter);
+		} else if (EMGame.mainGame.CheckCanAccessNetworkAndShowErrorIfNecessary()) {
+			if (EMNetworkService.instance.IsIAPPurchaseInProgress()) {
+				EMGame.mainGame.ShowError("[IAP_PURCHASE_IN_PROGRESS]");
+				return;
+			}
+			EMIAPProduct product = new EMIAPProduct();
+			product.productIdentifier = "com.melrarex.rnlt.persists.chap" + chapter;
+			EMIAPInterface.mainIAPInterface.Purchase(product);
+		}
 	}
 
 	// A locked chapter is not entered.

@@ -57,7 +57,7 @@ namespace GameServer
 	}
 
 	/// <summary>
-	/// One SubmitReceipt. A refused receipt keeps the key "0" and accepted false.
+	/// One SubmitReceipt. A refused receipt has accepted false.
 	/// </summary>
 	public class Receipt
 	{
@@ -673,8 +673,10 @@ namespace GameServer
 
 			if (!mAcceptReceipts)
 			{
+				// Taken for polling; its status then answers unpaid, which the client reads as refused.
 				Print("receipt for " + (receipt.ProductId ?? "?") + " refused: billing answers unpaid");
-				pay.Add("0");
+				receipt.Key = "receipt-" + (++mReceiptCounter).ToString(CultureInfo.InvariantCulture);
+				pay.Add(receipt.Key);
 				return StatusOK;
 			}
 			Product product = Array.Find(sProducts, p => p.Id == receipt.ProductId);
@@ -718,21 +720,16 @@ namespace GameServer
 			return null;
 		}
 
-		// [receiptKey]: refusing, every receipt is unpaid (a negative state); accepting, a
-		// receipt accepted by SubmitReceipt is in the final state and an unknown one is -2.
+		// [receiptKey]: a refused receipt is unpaid (a negative state), an accepted one is in the
+		// final state, and an unknown one is -2.
 		private int ReceiptStatus(Account account, List<string> args, List<string> pay)
 		{
-			if (!mAcceptReceipts)
-			{
-				pay.Add(ReceiptUnpaidState);
-				return StatusOK;
-			}
 			Receipt receipt = ReceiptWithKey(account, args.Count > 0 ? args[0] : null);
-			if (receipt == null || !receipt.Accepted)
+			if (receipt == null)
 			{
 				return StatusEmpty;
 			}
-			pay.Add(ReceiptFinalState);
+			pay.Add(receipt.Accepted ? ReceiptFinalState : ReceiptUnpaidState);
 			return StatusOK;
 		}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The Lobby on its "UI Root": a row of pages, chapters 1 to 4 ("Level_N", each with a "Label" and
 /// a "Locked" child) and the credits page, and the menu button. Entering an unlocked chapter opens
-/// its level select; pressing a locked one buys it.
+/// its level select; pressing a locked one starts the purchase of its chapter product.
 /// </summary>
 public class LobbyMenu : MonoBehaviour
 {

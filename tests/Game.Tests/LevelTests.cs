@@ -123,9 +123,8 @@ public class LevelTests : LevelTest
 		Load("Level_003", ".K . S");
 		progression.hints = 0;
 		Press("LevelUI", "OnHintPressed");
-		Assert.Contains(Engine.errors, e => e.Contains("EMMenuStack.ShowMenu")); // the shop's view is the purchases issue's
+		Assert.NotNull(Find("HintShopMenu"));
 		Assert.False(sim.IsHintDisplayVisible());
-		Engine.errors.Clear();
 		EMGame.mainGame.GetComponent<EMMenuStack>().CloseAllMenus();
 
 		progression.hints = 2;

@@ -18,6 +18,8 @@ public class LobbyMenu : MonoBehaviour
 	{
 		EMEventDispatcher.instance.RegisterEventListener("CHAPTERS_UNLOCKED", OnChaptersUnlocked);
 		OnChaptersUnlocked("CHAPTERS_UNLOCKED", null);
+		// A player new to the game is taken through the tutorial from here.
+		EMGame.mainGame.GetComponent<CinematicManager>().PlayTutorialIfNecessary();
 	}
 
 	void OnDestroy()

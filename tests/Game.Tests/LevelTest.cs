@@ -9,8 +9,10 @@ using Xunit;
 /// tiles  . floor, x none, o hole, b battery slot, S stop, &lt; &gt; ^ v arrows (draggable), s switch
 ///        (up, then right), R/L rotators (cw/ccw), c conveyor (up), g glass, p power switch,
 ///        e/E electricity off/on, m magnet, 1 teleporter;
-/// entities K black and W white key robots (facing right), G red guard (facing left), B battery,
-///        M metal crate, H heart.
+/// entities K black and W white key robots (facing right), G red guard (facing left), Y gray robot
+///        (facing down), B battery, M metal crate, H heart;
+/// and last "#id" (hidden until a cinematic shows it) or "@id" (shown): the cell's entity, or else
+///        its tile, under cinematic control with that ID.
 /// </summary>
 public abstract class LevelTest : GameTest
 {
@@ -60,7 +62,10 @@ public abstract class LevelTest : GameTest
 			for (int x = 0; x < cells.Length; x++)
 			{
 				int y = rows.Length - 1 - r;
-				char t = cells[x][0];
+				int mark = cells[x].IndexOfAny(new[] { '#', '@' });
+				string id = mark < 0 ? null : cells[x].Substring(mark);
+				string cell = mark < 0 ? cells[x] : cells[x].Substring(0, mark);
+				char t = cell[0];
 				if (t != 'x')
 				{
 					floor.Add(t == 'o' ? Obj("TILE_hole", x, y, "{'type':'Hole','fields':{'forceField':'./ForceField'}},{'type':'SpriteRenderer'},{'type':'Snapshottable'}", "{'name':'ForceField','active':false}")
@@ -70,11 +75,11 @@ public abstract class LevelTest : GameTest
 				string tile = Tile(t, x, y);
 				if (tile != null)
 				{
-					tiles.Add(tile);
+					tiles.Add(Controlled(tile, cell.Length > 1 ? null : id));
 				}
-				if (cells[x].Length > 1)
+				if (cell.Length > 1)
 				{
-					entities.Add(Entity(cells[x][1], x, y));
+					entities.Add(Controlled(Entity(cell[1], x, y), id));
 				}
 			}
 		}
@@ -88,6 +93,12 @@ public abstract class LevelTest : GameTest
 	private static string Obj(string name, int x, int y, string components, string children = "", string more = "")
 	{
 		return "{'name':'" + name + "','position':[" + x * 128 + "," + y * 128 + ",0]" + more + ",'components':[" + components + "],'children':[" + children + "]}";
+	}
+
+	private static string Controlled(string obj, string id)
+	{
+		return id == null ? obj : obj.Insert(obj.IndexOf("'components':[") + 14, "{'type':'CinematicControllable','fields':{'cinematicID':'"
+			+ id.Substring(1) + "','startsAsInactive':" + (id[0] == '#' ? "true" : "false") + "}},");
 	}
 
 	private static string Snapping(string name, int x, int y, string components = "", string more = "")
@@ -129,6 +140,7 @@ public abstract class LevelTest : GameTest
 			case 'K': return Robot("ROBOT_black", "Black", x, y, "1,0");
 			case 'W': return Robot("ROBOT_white", "White", x, y, "1,0");
 			case 'G': return Robot("ROBOT_red", "Red", x, y, "-1,0");
+			case 'Y': return Robot("ROBOT_gray", "Gray", x, y, "0,-1");
 			case 'B': return Obj("battery", x, y, "{'type':'Pushable'},{'type':'Fallable'},{'type':'SpriteRenderer'},{'type':'Snapshottable'}", "", ",'tag':'Battery'");
 			case 'M': return Obj("metalcrate", x, y, "{'type':'Animator'},{'type':'SpriteRenderer'}");
 			default: return Obj("heart", x, y, "{'type':'Heart'},{'type':'SpriteRenderer'},{'type':'Snapshottable'}");

@@ -118,6 +118,19 @@ public class LevelTests : LevelTest
 	}
 
 	[Fact]
+	public void NoTileIsDraggedWhileACinematicPreventsIt()
+	{
+		Load("Level_003", ".K . o S . v");
+		CinematicManager cinematics = EMGame.mainGame.GetComponent<CinematicManager>();
+		cinematics.SetCinematicControlVariable("PREVENT_DRAG", "true");
+		Drag("TILE_arrow_down", -128, 0);
+		Assert.Equal((5, 0), Cell("TILE_arrow_down"));
+		cinematics.SetCinematicControlVariable("PREVENT_DRAG", null);
+		Drag("TILE_arrow_down", -128, 0);
+		Assert.Equal((4, 0), Cell("TILE_arrow_down"));
+	}
+
+	[Fact]
 	public void TheHintButtonShowsABoughtHintOffersOneOrOpensTheShop()
 	{
 		Load("Level_003", ".K . S");

@@ -12,6 +12,7 @@ public class LobbyTests : GameTest
 	private void ToLobby()
 	{
 		BootToTitle();
+		Progression().RegisterIntroViewedForLevel(1, 1); // the tutorial seen
 		Press("TitleMenu", "OnPlayPressed");
 		Engine.RunSeconds(3f);
 		Assert.Equal("Lobby", Application.loadedLevelName);

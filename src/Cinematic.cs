@@ -375,7 +375,7 @@ public class Cinematic : MonoBehaviour
 		ShowTutorialArrow(target.transform.position, offsetX, offsetY, onHUD);
 	}
 
-	// HUD and board share one space here, so the arrow goes straight to the point.
+	// The arrow is put at the point, moved by the offset.
 	public void ShowTutorialArrow(Vector3 position, float offsetX, float offsetY, bool onHUD)
 	{
 		GameObject arrow = TutorialArrow();

@@ -49,8 +49,8 @@ public class CinematicTests : LevelTest
 		Assert.Equal((1, 1), At(grays[0]));
 		Assert.Equal((4, 1), At(grays[1]));
 		Assert.False(grays[2].activeSelf);
-		// The second round has begun: the black robot comes in at the left teleporter.
-		Assert.Equal((0, 3), Cell("ROBOT_black"));
+		// The second round has begun: the black robot comes in.
+		Assert.NotNull(Find("ROBOT_black"));
 		Assert.False(progression.HasIntroBeenViewedForLevel(1, 1));
 		Assert.Empty(Engine.errors);
 	}

@@ -80,6 +80,7 @@ public class PurchaseTests : GameTest
 
 	private static void ToLobby()
 	{
+		Progression().RegisterIntroViewedForLevel(1, 1); // the tutorial seen
 		Press("TitleMenu", "OnPlayPressed");
 		Engine.RunSeconds(3f);
 		Run(3);

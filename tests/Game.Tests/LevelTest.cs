@@ -6,9 +6,9 @@ using Xunit;
 /// <summary>
 /// Builds small levels from a map and plays them. A map is rows of cells, the top row first, each
 /// cell a tile character and optionally an entity character:
-/// tiles  . floor, x none, o hole, b battery slot, S stop, &lt; &gt; ^ v arrows (draggable), s switch
-///        (up, then right), R/L rotators (cw/ccw), c conveyor (up), g glass, p power switch,
-///        e/E electricity off/on, m magnet, 1 teleporter;
+/// tiles  . floor, x none, o hole, b battery slot, S stop, r red stop (the intro's), &lt; &gt; ^ v
+///        arrows (draggable), s switch (up, then right), R/L rotators (cw/ccw), c conveyor (up),
+///        g glass, p power switch, e/E electricity off/on, m magnet, 1 teleporter;
 /// entities K black and W white key robots (facing right), G red guard (facing left), Y gray robot
 ///        (facing down), B battery, M metal crate, H heart;
 /// and last "#id" (hidden until a cinematic shows it) or "@id" (shown): the cell's entity, or else
@@ -113,6 +113,7 @@ public abstract class LevelTest : GameTest
 		switch (t)
 		{
 			case 'S': return Snapping("TILE_stop", x, y, "", ",'tag':'Stop'");
+			case 'r': return Snapping("TILE_red_stop", x, y, "", ",'tag':'Stop'");
 			case 's': return Snapping("TILE_switch_ur1", x, y);
 			case 'R': return Snapping("TILE_rotatecw", x, y);
 			case 'L': return Snapping("TILE_rotateccw", x, y);

@@ -48,33 +48,13 @@ public class AccountTests : GameTest
 		Run(200);
 	}
 
-	private static void Run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			while (Engine.RequestsPending)
-			{
-				Thread.Sleep(1);
-			}
-			Engine.Step();
-		}
-	}
 
 	private static void Type(string path, string text)
 	{
 		Find(path).GetComponent<UIInput>().value = text;
 	}
 
-	private static string DialogText(string dialog)
-	{
-		GameObject text = Find(dialog + "/Text");
-		return text == null ? null : text.GetComponent<UILabel>().text;
-	}
 
-	private static PlayerProgression Progression()
-	{
-		return EMGame.mainGame.GetComponent<GameData>().playerProgression;
-	}
 
 	private string[] ServerSaid(string kind)
 	{

@@ -18,11 +18,6 @@ public class ExtrasTests : GameTest
 		base.Dispose();
 	}
 
-	private static PlayerProgression Progression
-	{
-		get { return EMGame.mainGame.GetComponent<GameData>().playerProgression; }
-	}
-
 	private static string ToastName()
 	{
 		return Find("AchievementCell(Clone)/Name").GetComponent<UILabel>().text;
@@ -32,9 +27,9 @@ public class ExtrasTests : GameTest
 	public void AchievementsUnlockedTogetherAreShownOneAfterTheOtherAndReported()
 	{
 		BootToTitle();
-		Progression.UnlockAchievement(AchievementInfo.Achievement.Duet);
-		Progression.UnlockAchievement(AchievementInfo.Achievement.ShortCircuit);
-		Progression.UnlockAchievement(AchievementInfo.Achievement.Duet);
+		Progression().UnlockAchievement(AchievementInfo.Achievement.Duet);
+		Progression().UnlockAchievement(AchievementInfo.Achievement.ShortCircuit);
+		Progression().UnlockAchievement(AchievementInfo.Achievement.Duet);
 		Engine.RunFrames(2);
 		Assert.Single(Engine.FindAll("AchievementCell(Clone)", false));
 		Assert.Equal("Duet", ToastName());
@@ -75,8 +70,8 @@ public class ExtrasTests : GameTest
 		Engine.Pause(true);
 		Assert.DoesNotContain(mLines, line => line.StartsWith("Notification LOCAL_NOTIFICATION scheduled"));
 
-		Progression.robot1Name = "Ada";
-		Progression.robot2Name = "Bob";
+		Progression().robot1Name = "Ada";
+		Progression().robot2Name = "Bob";
 		Engine.Pause(true);
 		Assert.Contains(Scheduled, mLines);
 		Engine.Pause(false);
@@ -94,9 +89,9 @@ public class ExtrasTests : GameTest
 	public void NothingIsScheduledWithNotificationsTurnedOff()
 	{
 		BootToTitle();
-		Progression.robot1Name = "Ada";
-		Progression.robot2Name = "Bob";
-		Progression.notificationsEnabled = false;
+		Progression().robot1Name = "Ada";
+		Progression().robot2Name = "Bob";
+		Progression().notificationsEnabled = false;
 		Engine.Pause(true);
 		Assert.DoesNotContain(Scheduled, mLines);
 	}
@@ -109,9 +104,9 @@ public class ExtrasTests : GameTest
 		Engine.Step();
 		Press("CheatMenu/ButtonUnlockAll", "OnClick");
 		Press("CheatMenu/ButtonPlus10Hints", "OnClick");
-		Assert.True(Progression.IsChapterUnlocked(4));
-		Assert.Equal(25, Progression.NumLevelsUnlocked(3));
-		Assert.Equal(13, Progression.hints);
+		Assert.True(Progression().IsChapterUnlocked(4));
+		Assert.Equal(25, Progression().NumLevelsUnlocked(3));
+		Assert.Equal(13, Progression().hints);
 		Press("CheatMenu/ButtonClose", "OnClick");
 		Assert.Null(Find("CheatMenu"));
 	}

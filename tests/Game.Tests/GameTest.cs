@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -91,5 +92,31 @@ public abstract class GameTest : IDisposable
 			target.SendMessage(method, argument);
 		}
 		Engine.Step();
+	}
+
+	protected static PlayerProgression Progression()
+	{
+		return EMGame.mainGame.GetComponent<GameData>().playerProgression;
+	}
+
+	protected static string DialogText(string dialog)
+	{
+		GameObject text = Find(dialog + "/Text");
+		return text == null ? null : text.GetComponent<UILabel>().text;
+	}
+
+	/// <summary>
+	/// Frames, each one after the server has answered what is under way.
+	/// </summary>
+	protected static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			while (Engine.RequestsPending)
+			{
+				Thread.Sleep(1);
+			}
+			Engine.Step();
+		}
 	}
 }

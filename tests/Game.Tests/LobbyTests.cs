@@ -4,10 +4,6 @@ using Xunit;
 
 public class LobbyTests : GameTest
 {
-	private static PlayerProgression Progression()
-	{
-		return EMGame.mainGame.GetComponent<GameData>().playerProgression;
-	}
 
 	private void ToLobby()
 	{

@@ -4,10 +4,6 @@ using Xunit;
 
 public class OptionsTests : GameTest
 {
-	private static PlayerProgression Progression()
-	{
-		return EMGame.mainGame.GetComponent<GameData>().playerProgression;
-	}
 
 	private static void OpenOptions()
 	{

@@ -44,20 +44,6 @@ public class PurchaseTests : GameTest
 		Run(20);
 	}
 
-	/// <summary>
-	/// Frames, each one after the server has answered what is under way.
-	/// </summary>
-	private static void Run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			while (Engine.RequestsPending)
-			{
-				Thread.Sleep(1);
-			}
-			Engine.Step();
-		}
-	}
 
 	/// <summary>
 	/// Frames for that many seconds of the wall clock, which times the receipt status requests.
@@ -86,10 +72,6 @@ public class PurchaseTests : GameTest
 		Run(3);
 	}
 
-	private static PlayerProgression Progression()
-	{
-		return EMGame.mainGame.GetComponent<GameData>().playerProgression;
-	}
 
 	private static string Label(string path)
 	{

@@ -48,20 +48,6 @@ public class ServerTests : GameTest
 		EMGameServerRequest.hostName = "127.0.0.1:" + port;
 	}
 
-	/// <summary>
-	/// Frames, each one after the server has answered what is under way.
-	/// </summary>
-	private static void Run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			while (Engine.RequestsPending)
-			{
-				Thread.Sleep(1);
-			}
-			Engine.Step();
-		}
-	}
 
 	/// <summary>
 	/// A port that answers every request with the same reply.
@@ -98,11 +84,6 @@ public class ServerTests : GameTest
 		return Assert.Single(mServer.Accounts);
 	}
 
-	private static string DialogText(string dialog)
-	{
-		GameObject text = Find(dialog + "/Text");
-		return text == null ? null : text.GetComponent<UILabel>().text;
-	}
 
 	[Fact]
 	public void TheFirstHelloGetsNamesThatAreSavedAndTheAnswerIsParsed()

@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -18,7 +14,6 @@ public class AccountTests : GameTest
 	private readonly Server mServer = new Server(0);
 	private readonly StringWriter mServerLog = new StringWriter();
 	private readonly string mOtherDevice = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-	private HttpListener mAnswerer;
 
 	public AccountTests()
 	{
@@ -31,7 +26,6 @@ public class AccountTests : GameTest
 	{
 		base.Dispose();
 		mServer.Dispose();
-		mAnswerer?.Close();
 		Directory.Delete(mOtherDevice, true);
 	}
 
@@ -202,35 +196,6 @@ public class AccountTests : GameTest
 		Assert.Null(EMPasteboardInterface.GetValueFromPasteboard(PasteboardKey("durable_pasteboard", "a@example.com")));
 		Assert.Null(EMPasteboardInterface.GetValueFromPasteboard(PasteboardKey("ephemeral_pasteboard", "a@example.com")));
 		Assert.Equal("ChallengeCodeMenu", Application.loadedLevelName);
-	}
-
-	/// <summary>
-	/// A port that answers every request with the same reply.
-	/// </summary>
-	private int Answering(string reply)
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		mAnswerer = new HttpListener();
-		mAnswerer.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		mAnswerer.Start();
-		HttpListener listener = mAnswerer;
-		new Thread(() =>
-		{
-			try
-			{
-				while (true)
-				{
-					listener.GetContext().Response.Close(Encoding.UTF8.GetBytes(reply), false);
-				}
-			}
-			catch (Exception)
-			{
-			}
-		}) { IsBackground = true }.Start();
-		return port;
 	}
 
 	[Fact]

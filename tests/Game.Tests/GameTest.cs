@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -15,6 +19,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	protected readonly string saveFolder;
+	private readonly List<HttpListener> mAnswerers = new List<HttpListener>();
 
 	protected GameTest()
 	{
@@ -38,6 +43,7 @@ public abstract class GameTest : IDisposable
 	public virtual void Dispose()
 	{
 		Quit();
+		mAnswerers.ForEach(listener => listener.Close());
 		try
 		{
 			Directory.Delete(saveFolder, true);
@@ -118,5 +124,34 @@ public abstract class GameTest : IDisposable
 			}
 			Engine.Step();
 		}
+	}
+
+	/// <summary>
+	/// A loopback port that answers every request with the same reply.
+	/// </summary>
+	protected int Answering(string reply)
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		listener.Start();
+		mAnswerers.Add(listener);
+		new Thread(() =>
+		{
+			try
+			{
+				while (true)
+				{
+					listener.GetContext().Response.Close(Encoding.UTF8.GetBytes(reply), false);
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}) { IsBackground = true }.Start();
+		return port;
 	}
 }

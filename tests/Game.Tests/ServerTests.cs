@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -17,7 +13,6 @@ public class ServerTests : GameTest
 {
 	private readonly Server mServer = new Server(0);
 	private readonly StringWriter mServerLog = new StringWriter();
-	private readonly List<HttpListener> mAnswerers = new List<HttpListener>();
 
 	public ServerTests()
 	{
@@ -29,7 +24,6 @@ public class ServerTests : GameTest
 	{
 		base.Dispose();
 		mServer.Dispose();
-		mAnswerers.ForEach(listener => listener.Close());
 	}
 
 	/// <summary>
@@ -48,42 +42,10 @@ public class ServerTests : GameTest
 		EMGameServerRequest.hostName = "127.0.0.1:" + port;
 	}
 
-
-	/// <summary>
-	/// A port that answers every request with the same reply.
-	/// </summary>
-	private int Answering(string reply)
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		HttpListener listener = new HttpListener();
-		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		listener.Start();
-		mAnswerers.Add(listener);
-		new Thread(() =>
-		{
-			try
-			{
-				while (true)
-				{
-					HttpListenerContext context = listener.GetContext();
-					context.Response.Close(Encoding.UTF8.GetBytes(reply), false);
-				}
-			}
-			catch (Exception)
-			{
-			}
-		}) { IsBackground = true }.Start();
-		return port;
-	}
-
 	private Account ServerAccount()
 	{
 		return Assert.Single(mServer.Accounts);
 	}
-
 
 	[Fact]
 	public void TheFirstHelloGetsNamesThatAreSavedAndTheAnswerIsParsed()

@@ -24,8 +24,8 @@ public class EMDialogQueue
 
 	public EMDialogQueueCanShowDialog canShowDialog { get; set; }
 
-	private List<EMModalDialog> mQueue = new List<EMModalDialog>();
-	private List<int> mPriorities = new List<int>();
+	// Waiting dialogs with their priorities, highest first.
+	private List<KeyValuePair<EMModalDialog, int>> mQueue = new List<KeyValuePair<EMModalDialog, int>>();
 	private EMModalDialog mCurrentDialog;
 
 	public void ShowDialog(EMModalDialog dialog)
@@ -36,12 +36,11 @@ public class EMDialogQueue
 	public void ShowDialog(EMModalDialog dialog, int priority)
 	{
 		int index = 0;
-		while (index < mPriorities.Count && mPriorities[index] >= priority)
+		while (index < mQueue.Count && mQueue[index].Value >= priority)
 		{
 			++index;
 		}
-		mQueue.Insert(index, dialog);
-		mPriorities.Insert(index, priority);
+		mQueue.Insert(index, new KeyValuePair<EMModalDialog, int>(dialog, priority));
 		ShowNextDialogInQueueIfPossible();
 	}
 
@@ -56,11 +55,10 @@ public class EMDialogQueue
 		{
 			return;
 		}
-		EMModalDialog dialog = mQueue[0];
+		EMModalDialog dialog = mQueue[0].Key;
 		if (dialog == null)
 		{
 			mQueue.RemoveAt(0);
-			mPriorities.RemoveAt(0);
 			ShowNextDialogInQueueIfPossible();
 			return;
 		}
@@ -69,7 +67,6 @@ public class EMDialogQueue
 			return;
 		}
 		mQueue.RemoveAt(0);
-		mPriorities.RemoveAt(0);
 		mCurrentDialog = dialog;
 
 		EMGame.mainGame.GetComponent<EMScreenDimmer>().MoveScreenDimmerToFront();
@@ -98,13 +95,6 @@ public class EMDialogQueue
 			mCurrentDialog.ForceClose();
 		}
 		mCurrentDialog = null;
-		for (int i = mQueue.Count - 1; i >= 0; --i)
-		{
-			if (mQueue[i] == null)
-			{
-				mQueue.RemoveAt(i);
-				mPriorities.RemoveAt(i);
-			}
-		}
+		mQueue.RemoveAll(entry => entry.Key == null);
 	}
 }

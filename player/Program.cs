@@ -52,7 +52,7 @@ public static class Program
 		}
 	}
 
-	private static bool Run(string command)
+	public static bool Run(string command)
 	{
 		if (command.Length == 0 || command.StartsWith("#"))
 		{
@@ -85,6 +85,10 @@ public static class Program
 				case "type":
 					Type(Find(words[1]), command.Substring(command.IndexOf(words[1], 5) + words[1].Length).Trim());
 					break;
+				case "touch":
+					Engine.Touch();
+					Engine.Step();
+					break;
 				case "drag":
 					Drag(Find(words[1]), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
 					break;
@@ -93,7 +97,7 @@ public static class Program
 					break;
 			}
 		}
-		catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+		catch (Exception e)
 		{
 			Console.WriteLine("cannot do that: " + e.Message);
 		}
@@ -140,7 +144,7 @@ public static class Program
 	private static void Send(GameObject target, string method, string argument)
 	{
 		Collider collider = target.GetComponent<Collider>();
-		if (collider != null && !collider.enabled)
+		if (collider == null || !collider.enabled)
 		{
 			throw new ArgumentException(target.name + " cannot be pressed");
 		}

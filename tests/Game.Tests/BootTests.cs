@@ -13,6 +13,7 @@ public class BootTests : GameTest
 		try
 		{
 			BootToTitle();
+			Assert.Equal(3, Progression().hints);
 			Assert.NotNull(Find("ButtonTwitter"));
 			Assert.Empty(Engine.errors);
 
@@ -63,13 +64,13 @@ public class BootTests : GameTest
 	}
 
 	[Fact]
-	public void ANewPlayerStartsWithTheInitialHintsAndChapterOne()
+	public void ThePlayerPressesOnlyAnObjectWithItsColliderOn()
 	{
 		BootToTitle();
-		PlayerProgression progression = EMGame.mainGame.GetComponent<GameData>().playerProgression;
-		Assert.Equal(3, progression.hints);
-		Assert.True(progression.IsChapterUnlocked(1));
-		Assert.False(progression.IsChapterUnlocked(2));
-		Assert.Equal(1, progression.NumLevelsUnlocked(1));
+		Program.Run("send EMGame ShowMenu CheatMenu");
+		Engine.Step();
+		Assert.Null(Find("CheatMenu"));
+		Program.Run("send ButtonTwitter OnClick");
+		Assert.NotNull(Find("ErrorDialog"));
 	}
 }

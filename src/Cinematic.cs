@@ -19,7 +19,7 @@ public class Cinematic : MonoBehaviour
 		return GameObject.Find("Level").GetComponent<SimFlowController>();
 	}
 
-	// ---- entities ----
+	// MARK: - Entities
 
 	public List<CinematicControllable> AllCinematicControllableEntities()
 	{
@@ -129,7 +129,7 @@ public class Cinematic : MonoBehaviour
 		}
 	}
 
-	// ---- the simulation ----
+	// MARK: - The simulation
 
 	public void StartSimulation()
 	{
@@ -153,7 +153,7 @@ public class Cinematic : MonoBehaviour
 		EMGame.mainGame.GetComponent<CinematicManager>().SetCinematicControlVariable(name, value);
 	}
 
-	// ---- waits ----
+	// MARK: - Waits
 
 	public IEnumerator WaitForSceneToLoad(string sceneName)
 	{
@@ -250,7 +250,7 @@ public class Cinematic : MonoBehaviour
 		}
 	}
 
-	// ---- Stewart and the robots' names ----
+	// MARK: - Stewart and the robots' names
 
 	/// <summary>
 	/// A dialog of Stewart's with the story text of the key, robots' names and pronouns filled in; it
@@ -301,7 +301,7 @@ public class Cinematic : MonoBehaviour
 		}
 	}
 
-	// ---- bubbles and the arrow, on the level's HUD (the arrow also in the Lobby) ----
+	// MARK: - Bubbles and the arrow, on the level's HUD (the arrow also in the Lobby)
 
 	static GameObject LevelUIChild(string name)
 	{

@@ -6,16 +6,16 @@ using UnityEngine;
 /// </summary>
 public class EMGameCenterService
 {
-	private static EMGameCenterService sInstance;
+	private static EMGameCenterService mInstance;
 	public static EMGameCenterService instance
 	{
 		get
 		{
-			if (sInstance == null)
+			if (mInstance == null)
 			{
-				sInstance = new EMGameCenterService();
+				mInstance = new EMGameCenterService();
 			}
-			return sInstance;
+			return mInstance;
 		}
 	}
 

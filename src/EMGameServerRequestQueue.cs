@@ -16,16 +16,16 @@ public class EMGameServerRequestQueue
 		mRequests.Clear();
 	}
 
-	private static EMGameServerRequestQueue sInstance;
+	private static EMGameServerRequestQueue mInstance;
 	public static EMGameServerRequestQueue mainQueue
 	{
 		get
 		{
-			if (sInstance == null)
+			if (mInstance == null)
 			{
-				sInstance = new EMGameServerRequestQueue();
+				mInstance = new EMGameServerRequestQueue();
 			}
-			return sInstance;
+			return mInstance;
 		}
 	}
 

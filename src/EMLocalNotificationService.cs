@@ -24,16 +24,16 @@ public class EMLocalNotificationService
 		public int badge;
 	}
 
-	private static EMLocalNotificationService sInstance;
+	private static EMLocalNotificationService mInstance;
 	public static EMLocalNotificationService instance
 	{
 		get
 		{
-			if (sInstance == null)
+			if (mInstance == null)
 			{
-				sInstance = new EMLocalNotificationService();
+				mInstance = new EMLocalNotificationService();
 			}
-			return sInstance;
+			return mInstance;
 		}
 	}
 

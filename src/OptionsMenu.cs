@@ -136,6 +136,8 @@ public class OptionsMenu : MonoBehaviour
   /// </summary>
   public void OnFeedbackPressed()
   {
+    SoundManager.mainSoundManager.PostEvent("playSelect");
+    
     EMDialogQueue.mainQueue.ShowDialog(EMGame.mainGame.GetComponent<EMDialogCreator>().CreateDialog("FeedbackDialog"));
   }
   

@@ -45,8 +45,6 @@ namespace GameServer
 		public IReadOnlyDictionary<string, string> Snapshots { get { return mSnapshots; } }
 		/// <summary>Feedback texts received, unescaped, one per message (the client splits long texts).</summary>
 		public IReadOnlyList<string> Feedback { get { return mFeedback; } }
-		/// <summary>Ephemeral names of devices that lost the account; they are answered -28.</summary>
-		public IReadOnlyList<string> RevokedEphemeralNames { get { return mRevokedEphemeralNames; } }
 		public IReadOnlyList<Receipt> Receipts { get { return mReceipts; } }
 
 		private string Snapshot(string name)

@@ -1,5 +1,5 @@
 // Stand-in for Wwise (Audiokinetic's sound engine plug-in, AkSoundEngine): no sound is played; each
-// bank, event and game parameter (RTPC) the game sends is kept and printed.
+// bank is printed, and each event and game parameter (RTPC) the game sends is kept and printed.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
@@ -13,15 +13,10 @@ public enum AKRESULT
 
 public static class AkSoundEngine
 {
-	private static readonly List<string> sBanks = new List<string>();
 	private static readonly List<string> sEvents = new List<string>();
 	private static readonly Dictionary<string, float> sRTPCValues = new Dictionary<string, float>();
 	private static uint sLastPlayingID;
-
-	/// <summary>
-	/// The banks loaded, in order.
-	/// </summary>
-	public static readonly ReadOnlyCollection<string> banks = sBanks.AsReadOnly();
+	private static uint sLastBankID;
 
 	/// <summary>
 	/// The events posted, in order (the last is the newest).
@@ -35,8 +30,7 @@ public static class AkSoundEngine
 
 	public static AKRESULT LoadBank(string name, int memPoolId, out uint bankID)
 	{
-		bankID = Hash(name);
-		if (!sBanks.Contains(name)) sBanks.Add(name);
+		bankID = ++sLastBankID;
 		Debug.Log("AkSoundEngine: LoadBank " + name);
 		return AKRESULT.AK_Success;
 	}
@@ -56,16 +50,5 @@ public static class AkSoundEngine
 		sRTPCValues[name] = value;
 		Debug.Log("AkSoundEngine: SetRTPCValue " + name + " " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		return AKRESULT.AK_Success;
-	}
-
-	// Wwise names its objects by the 32-bit FNV-1 hash of the lower-case name.
-	private static uint Hash(string name)
-	{
-		uint hash = 2166136261;
-		foreach (char c in (name ?? "").ToLowerInvariant())
-		{
-			hash = unchecked(hash * 16777619) ^ (byte)c;
-		}
-		return hash;
 	}
 }

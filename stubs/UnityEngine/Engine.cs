@@ -681,7 +681,6 @@ namespace UnityEngine
 			ProcessDestroyQueue();
 			if (sPendingLevel != null) LoadPendingLevel();
 			Input.sTouches.Clear();
-			Input.sKeysUp.Clear();
 		}
 
 		private static bool IsRunning(MonoBehaviour b)
@@ -738,8 +737,6 @@ namespace UnityEngine
 			Input.sTouches.Add(new Touch { phase = TouchPhase.Began });
 		}
 
-		public static void KeyUp(KeyCode key) { Input.sKeysUp.Add(key); }
-
 		internal static void TrackRequest(WWW request)
 		{
 			lock (sRequests) sRequests.Add(request);
@@ -789,7 +786,6 @@ namespace UnityEngine
 			Views.ClearCache();
 			Application.loadedLevelName = "";
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			PlayerPrefs.sFloats.Clear();
 			Time.timeScale = 1f;
 			Screen.width = 1136;
 			Screen.height = 640;
@@ -797,7 +793,6 @@ namespace UnityEngine
 			Time.frameCount = 0;
 			Time.realtimeSinceStartup = 0;
 			Input.sTouches.Clear();
-			Input.sKeysUp.Clear();
 		}
 	}
 }

@@ -184,15 +184,6 @@ namespace UnityEngine
 			List<GameObject> found = Engine.FindAll(name, false);
 			return found.Count > 0 ? found[0] : null;
 		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.AllActiveObjects())
-			{
-				if (go.tag == tag) return go;
-			}
-			return null;
-		}
 	}
 
 	public class Component : Object
@@ -249,15 +240,12 @@ namespace UnityEngine
 			return Engine.StartCoroutine(this, routine, methodName);
 		}
 
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 
 		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
 		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
 		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -311,7 +299,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 lossyScale
 		{

@@ -66,11 +66,10 @@ namespace UnityEngine
 		public float emissionRate = 10f;
 
 		public bool isPlaying { get; private set; }
-		public int emitted { get; private set; }
 
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Emit(int count) { emitted += count; }
+		public void Emit(int count) { }
 		public void Simulate(float t) { }
 	}
 

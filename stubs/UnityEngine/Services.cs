@@ -92,24 +92,16 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static readonly List<Touch> sTouches = new List<Touch>();
-		internal static readonly HashSet<KeyCode> sKeysUp = new HashSet<KeyCode>();
 
 		public static int touchCount { get { return sTouches.Count; } }
 		public static Touch GetTouch(int index) { return sTouches[index]; }
-		public static bool GetKeyUp(KeyCode key) { return sKeysUp.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return false; } // a phone has no keys
 	}
 
 	public static class PlayerPrefs
 	{
-		internal static readonly Dictionary<string, float> sFloats = new Dictionary<string, float>();
-
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			float value;
-			return sFloats.TryGetValue(key, out value) ? value : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value) { sFloats[key] = value; }
+		// Nothing in the game sets a float, so each key answers its default.
+		public static float GetFloat(string key, float defaultValue = 0f) { return defaultValue; }
 	}
 
 	public static class SystemInfo

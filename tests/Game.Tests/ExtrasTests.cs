@@ -86,11 +86,15 @@ public class ExtrasTests : GameTest
 	}
 
 	[Fact]
-	public void NothingIsScheduledWithNotificationsTurnedOff()
+	public void TheNotificationIsScheduledOnlyWithNotificationsTurnedOn()
 	{
 		BootToTitle();
 		Progression().robot1Name = "Ada";
 		Progression().robot2Name = "Bob";
+		Engine.Pause(true);
+		Assert.Contains(Scheduled, mLines);
+		Engine.Pause(false);
+		mLines.Clear();
 		Progression().notificationsEnabled = false;
 		Engine.Pause(true);
 		Assert.DoesNotContain(Scheduled, mLines);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class LobbyTests : GameTest
+public class LobbyTests : LevelTest
 {
 
 	private void ToLobby()
@@ -81,10 +81,13 @@ public class LobbyTests : GameTest
 			{
 				Progression().RegisterOutroViewedForLevel(1, 3);
 			}
+			Write(expected[i], ".K . S");
 			Cells()[cells[i]].SendMessage("OnClick");
 			Engine.RunSeconds(2f);
-			Assert.Contains(Engine.errors, e => e.Contains("'" + expected[i] + "'"));
-			Assert.Equal("Lobby", Application.loadedLevelName);
+			Assert.Equal(expected[i], Application.loadedLevelName);
+			EMGame.mainGame.GetComponent<EMSceneTransitioner>().Transition("Lobby");
+			Engine.RunSeconds(2f);
+			Press("Level_1", "OnClick");
 		}
 	}
 

@@ -55,6 +55,18 @@ public class EMHelloScheduler : EMNetworkMessageScheduler
 	{
 		mHelloRequest = null;
 		mNetworkService.helloReceived = false;
+		// On -23 the durable name is dropped, on -22 the ephemeral one, and the Hello is sent
+		// again with the next name in line (with none, the server gives new ones).
+		if (error.code == -23)
+		{
+			EMGame.mainGame.account.durableName = null;
+			ForceScheduling(null);
+		}
+		else if (error.code == -22)
+		{
+			EMGame.mainGame.account.ephemeralName = null;
+			ForceScheduling(null);
+		}
 		EMGame.mainGame.GetComponent<ClientOutOfDateErrorHandler>().HandleOutOfDateError(error);
 	}
 }

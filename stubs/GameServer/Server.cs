@@ -1,7 +1,8 @@
 // Stand-in for the studio's game server (plain, in memory): answers the client's POST /vmh/gate
 // (EMGameServerRequest) on 127.0.0.1 with accounts, snapshots, device tokens, feedback and
 // receipts kept in memory. Receipts are refused (billing answers unpaid) unless code calls
-// AcceptReceipts(true) on the server object.
+// AcceptReceipts(true) on the server object. LatestClientVersion, LowestStamp and Maintenance
+// are its settings for the update prompt, out-of-date clients and maintenance.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -105,10 +106,11 @@ namespace GameServer
 		public const int StatusEmailInUse = -29;
 		public const int StatusEmailKnown = -30;		// authorizer pre-test
 		public const int StatusEmailUnknown = -31;		// authorizer pre-test, or e-mail only Hello
+		public const int StatusOutOfDate = -1001;		// the request's stamp is below LowestStamp
+		public const int ResultMaintenance = -10;		// an envelope's res in maintenance
 		public const string ReceiptFinalState = "3";
 		public const string ReceiptUnpaidState = "-1";
 		public const string AppVariant = "1";
-		public const string LatestClientVersion = "1.2";
 
 		private static readonly string[] sKinds = new string[] {
 			"Hello", "Null", "DownloadSnapshot", "UploadSnapshot", "SubmitReceipt", "GetReceiptStatus", "FinalizeReceipt",
@@ -153,12 +155,22 @@ namespace GameServer
 		{
 			mRequestedPort = port;
 			Log = Console.Out;
+			LatestClientVersion = "1.2";
 		}
 
 		public static IReadOnlyList<Product> Products { get { return sProducts; } }
 
 		/// <summary>The port listened on (0 before Start when the constructor was given 0).</summary>
 		public int Port { get; private set; }
+
+		/// <summary>The latestClientVersion Hello announces: "1.2", the app's own version, unless set.</summary>
+		public string LatestClientVersion { get; set; }
+
+		/// <summary>A request whose stamp is below it gets every envelope answered -1001 (0 serves all).</summary>
+		public int LowestStamp { get; set; }
+
+		/// <summary>In maintenance every envelope is answered with res -10.</summary>
+		public bool Maintenance { get; set; }
 
 		/// <summary>Where the one-line reports go (standard output unless a test sets it).</summary>
 		public TextWriter Log { get; set; }
@@ -308,12 +320,17 @@ namespace GameServer
 		public string HandleRequest(string body)
 		{
 			string jso = null;
+			int stamp = 0;
 			foreach (string part in (body ?? string.Empty).Split('&'))
 			{
 				int eq = part.IndexOf('=');
 				if (eq > 0 && part.Substring(0, eq) == "jso")
 				{
 					jso = WebUtility.UrlDecode(part.Substring(eq + 1));
+				}
+				else if (eq > 0 && part.Substring(0, eq) == "stamp")
+				{
+					int.TryParse(WebUtility.UrlDecode(part.Substring(eq + 1)), NumberStyles.None, CultureInfo.InvariantCulture, out stamp);
 				}
 			}
 			if (jso == null)
@@ -353,6 +370,10 @@ namespace GameServer
 				}
 			}
 
+			if (stamp < LowestStamp || Maintenance)
+			{
+				return Closed(envelopes, stamp < LowestStamp ? StatusOutOfDate : StatusOK, Maintenance ? ResultMaintenance : 0);
+			}
 			lock (mLock)
 			{
 				return Answer(aut, envelopes);
@@ -753,6 +774,24 @@ namespace GameServer
 			return Json(new Dictionary<string, object> {
 				{ "aut", new List<object> { 0, status, 0 } },
 				{ "vdm", new List<object>() } });
+		}
+
+		// Every envelope answered with the status and res given, and nothing done.
+		private string Closed(List<Envelope> envelopes, int status, int result)
+		{
+			List<object> vdm = new List<object>();
+			foreach (Envelope envelope in envelopes)
+			{
+				Print(envelope.kind + " -> " + status + " res " + result);
+				vdm.Add(new Dictionary<string, object> {
+					{ "att", new Dictionary<string, object> { { "ord", envelope.ord } } },
+					{ "sta", status },
+					{ "res", result },
+					{ "pay", new List<object>() } });
+			}
+			return Json(new Dictionary<string, object> {
+				{ "aut", new List<object> { envelopes.Count, StatusOK, 0 } },
+				{ "vdm", vdm } });
 		}
 
 		private static string Reply(int envelopeCount, int status, string eph, string dur, string auth, List<object> vdm)

@@ -72,6 +72,23 @@ public class ServerTests : GameTest
 	}
 
 	[Fact]
+	public void AHelloWithNamesTheServerDoesNotKnowDropsThemOneByOneUntilItGetsNewOnes()
+	{
+		Boot();
+		EMAccount account = EMGame.mainGame.account;
+		account.ephemeralName = "eph-unknown";
+		account.durableName = "dur-unknown";
+		EMNetworkService.instance.ForceScheduling<EMHelloScheduler>(null);
+		Run(10);
+		Account onServer = mServer.Accounts[1];
+		Assert.Equal(onServer.EphemeralName, account.ephemeralName);
+		Assert.Equal(onServer.DurableName, account.durableName);
+		Assert.True(EMNetworkService.instance.helloReceived);
+		Assert.Equal(new[] { "Hello -> -27", "Hello -> 0", "Hello -> -22", "Hello -> -23", "Hello -> -27", "Hello -> 0" },
+			mServerLog.ToString().Split('\n').Where(line => line.StartsWith("Hello")).Select(line => line.Split(" (")[0].Trim()));
+	}
+
+	[Fact]
 	public void AnUploadSendsWhatChangedAndTheTimerSurvivesARestart()
 	{
 		Boot();

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The back button of a menu that has no script of its own (credits, achievements): closes the top
-/// menu.
+/// The back button of the credits and achievements menus: closes the top menu.
 /// </summary>
 public class MenuBackButton : MonoBehaviour
 {

@@ -60,6 +60,21 @@ public class ExtrasTests : GameTest
 		Assert.DoesNotContain("Google Play Games: achievement rnlt.achievement.SmoothMove 100", mLines);
 	}
 
+	[Fact]
+	public void TheAchievementsMenuShowsWhichAchievementsAreUnlocked()
+	{
+		BootToTitle();
+		Progression().UnlockAchievement(AchievementInfo.Achievement.OwnerOfALonelyHeart);
+		EMGame.mainGame.SendMessage("ShowMenu", "AchievementsMenu");
+		Engine.Step();
+		Transform grid = Find("AchievementsMenu/Grid").transform;
+		Assert.Equal(27, grid.childCount);
+		AchievementCellPopup owner = grid.GetChild((int)AchievementInfo.Achievement.OwnerOfALonelyHeart).GetComponent<AchievementCellPopup>();
+		Assert.Equal("Owner Of A Lonely Heart", owner.nameLabel.text);
+		Assert.Equal("UI_Icon_Achievement_Complete", owner.icon.spriteName);
+		Assert.Equal("UI_Icon_Achievement_Duet", grid.GetChild((int)AchievementInfo.Achievement.Duet).GetComponent<AchievementCellPopup>().icon.spriteName);
+	}
+
 	private const string Scheduled = "Notification LOCAL_NOTIFICATION scheduled in 345600 s: Ada and Bob miss you!";
 	private const string Cancelled = "Notification LOCAL_NOTIFICATION cancelled";
 

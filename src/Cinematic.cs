@@ -264,15 +264,19 @@ public class Cinematic : MonoBehaviour
 		return dialog;
 	}
 
+	// Shown at once, outside the dialog queue, so the level and game time go on under it.
 	public void ShowStewartDialogNonBlocking(string textKey)
 	{
 		mStewartDialog = CreateStewartDialog(textKey);
-		EMDialogQueue.mainQueue.ShowDialog(mStewartDialog);
+		mStewartDialog.transform.parent = UIRoot.list[0].transform;
+		mStewartDialog.gameObject.SetActive(true);
+		NGUITools.BringForward(mStewartDialog.gameObject);
 	}
 
 	public IEnumerator ShowStewartDialog(string textKey)
 	{
-		ShowStewartDialogNonBlocking(textKey);
+		mStewartDialog = CreateStewartDialog(textKey);
+		EMDialogQueue.mainQueue.ShowDialog(mStewartDialog);
 		return WaitForStewartDialogToBeClosed();
 	}
 

@@ -15,9 +15,19 @@ public class CinematicManager : MonoBehaviour
 
 	/// <summary>
 	/// Set by a restart, so the reloaded level starts without its intro or ending cinematic; the
-	/// level's intro check takes it back.
+	/// level reads it as it sets up, and the load spends it once faded in.
 	/// </summary>
 	public bool suppressIntroOutro { get; set; }
+
+	void Start()
+	{
+		GetComponent<EMSceneTransitioner>().fadeInForTransitionComplete += OnFadeInForTransitionComplete;
+	}
+
+	void OnFadeInForTransitionComplete(string transitionTarget)
+	{
+		suppressIntroOutro = false;
+	}
 
 	public void SetCinematicControlVariable(string name, string value)
 	{
@@ -92,10 +102,8 @@ public class CinematicManager : MonoBehaviour
 	public bool PlayIntroForLevelIfNecessary(int chapter, int level)
 	{
 		string introDialog = mIntroDialog;
-		bool suppressed = suppressIntroOutro;
 		mIntroDialog = null;
-		suppressIntroOutro = false;
-		if (introDialog == null || suppressed || GetComponent<GameData>().playerProgression.HasIntroBeenViewedForLevel(chapter, level))
+		if (introDialog == null || GetComponent<GameData>().playerProgression.HasIntroBeenViewedForLevel(chapter, level))
 		{
 			return false;
 		}
@@ -147,12 +155,12 @@ public class CinematicManager : MonoBehaviour
 	// No script of their own: the intro of chapter 4's first two levels is a dialog of Stewart's.
 	public void SetupLevel76Cinematic()
 	{
-		mIntroDialog = "[TEXT_076_01_XX]";
+		mIntroDialog = suppressIntroOutro ? null : "[TEXT_076_01_XX]";
 	}
 
 	public void SetupLevel77Cinematic()
 	{
-		mIntroDialog = "[TEXT_077_01_XX]";
+		mIntroDialog = suppressIntroOutro ? null : "[TEXT_077_01_XX]";
 	}
 
 	public void SetupLevel25Cinematic()

@@ -96,4 +96,42 @@ public class CinematicTests : LevelTest
 		Assert.False(progression.HasIntroBeenViewedForLevel(2, 1));
 		Assert.Empty(Engine.errors);
 	}
+
+	[Fact]
+	public void TheNextLevelEnteredAfterTheTutorialPlaysItsIntro()
+	{
+		Write("Level_T001", ".K . S");
+		Write("Level_026", ".K . S");
+		BootToTitle();
+		Press("TitleMenu", "OnPlayPressed");
+		Engine.RunSeconds(3f);
+		Press("StewartDialog/button_ok", "OnClick");
+		Press("Level_1", "OnClick");
+		Engine.FindAll("LevelSelectMenu/Grid/LevelSelectCell(Clone)", false)[0].SendMessage("OnClick");
+		Engine.RunSeconds(3f);
+		Assert.Equal("[TEXT_001_01_XX]", StewartSays());
+
+		// The tutorial ends, and chapter 2 is entered.
+		EMGame.mainGame.GetComponent<CinematicManager>().StopAllCinematics();
+		EMGame.mainGame.GetComponent<EMSceneTransitioner>().Transition("Level_026");
+		Engine.RunSeconds(3f);
+		Assert.Equal("[TEXT_026_01_XX]", StewartSays());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void GuardsWalkInUnderStewartsNonBlockingDialog()
+	{
+		Load("Level_075", "1K@robot_black r . 1W@robot_white r .", ". . . . . .", ". .G#robot_edward .G#robot_guard_1 . . .",
+			".G#robot_guard_2 .G#robot_guard_3 .G#robot_guard_4 .G#robot_guard_5 .G#robot_guard_6 .G#robot_guard_7",
+			". 1@teleporter_left . . 1@teleporter_right .");
+		Engine.RunSeconds(5f);
+		Press("LevelUI", "OnPlayPressed");
+		Engine.RunSeconds(8f);
+		Assert.Equal("[TEXT_075_02_XX]", StewartSays());
+		List<GameObject> guards = Engine.FindAll("ROBOT_red", true);
+		Assert.Equal((0, 2), At(guards[0]));
+		Assert.Equal((5, 2), At(guards[1]));
+		Assert.Empty(Engine.errors);
+	}
 }

@@ -159,7 +159,7 @@ namespace UnityEngine
 				go.mActiveSelf = false;
 				foreach (Component c in enabledBefore)
 				{
-					if (c is MonoBehaviour mb) StopCoroutines(mb, null);
+					if (c is MonoBehaviour mb) StopCoroutines(mb);
 					if (c is Behaviour b && b.mEnabled && c.mAwoken) CallMessage(c, "OnDisable");
 				}
 			}
@@ -315,9 +315,9 @@ namespace UnityEngine
 
 		// ---- coroutines and Invoke ----
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine co = new Coroutine { mRoutine = routine, mOwner = owner, mMethodName = methodName };
+			Coroutine co = new Coroutine { mRoutine = routine, mOwner = owner };
 			if (routine == null) { co.mDone = true; return co; }
 			sCoroutines.Add(co);
 			Advance(co);
@@ -340,7 +340,7 @@ namespace UnityEngine
 			co.mResumeTime = 0;
 			if (current is WaitForSeconds wait) co.mResumeTime = Time.time + wait.mSeconds;
 			else if (current is Coroutine || current is WWW) co.mWaitingOn = current;
-			else if (current is IEnumerator nested) co.mWaitingOn = StartCoroutine(co.mOwner, nested, null);
+			else if (current is IEnumerator nested) co.mWaitingOn = StartCoroutine(co.mOwner, nested);
 		}
 
 		private static bool Ready(Coroutine co)
@@ -367,11 +367,11 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, string methodName)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in sCoroutines.ToArray())
 			{
-				if (ReferenceEquals(co.mOwner, owner) && (methodName == null || co.mMethodName == methodName))
+				if (ReferenceEquals(co.mOwner, owner))
 				{
 					co.mDone = true;
 					sCoroutines.Remove(co);
@@ -451,7 +451,7 @@ namespace UnityEngine
 			if (c.mDestroyed) return;
 			if (c is MonoBehaviour mb)
 			{
-				StopCoroutines(mb, null);
+				StopCoroutines(mb);
 				CancelInvoke(mb, null);
 			}
 			if (c.mAwoken && c is Behaviour b)

@@ -232,15 +232,15 @@ namespace UnityEngine
 	{
 		internal bool mStarted;
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
 			IEnumerator routine = (IEnumerator)Engine.CallByName(this, methodName, value == null ? new object[0] : new[] { value });
-			return Engine.StartCoroutine(this, routine, methodName);
+			return Engine.StartCoroutine(this, routine);
 		}
 
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
 		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
 		public void CancelInvoke() { Engine.CancelInvoke(this, null); }

@@ -132,7 +132,6 @@ namespace UnityEngine
 	{
 		internal System.Collections.IEnumerator mRoutine;
 		internal MonoBehaviour mOwner;
-		internal string mMethodName;
 		internal bool mDone;
 		internal object mWaitingOn;
 		internal float mResumeTime;

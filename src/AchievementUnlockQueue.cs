@@ -166,8 +166,9 @@ public class AchievementUnlockQueue : MonoBehaviour
     {
         if (mCurrentAchievementDisplay != null)
         {
-            // The queued achievements stay in the list, and the timer is not reset.
+            // The queued achievements stay in the list; the hold timer stops with the popup.
             CancelInvoke();
+            mHoldTimer = 0;
             Destroy(mCurrentAchievementDisplay);
             mCurrentAchievementDisplay = null;
             mUnlockedAchievements.Remove(mCurrentAchievement);

@@ -43,18 +43,18 @@ public abstract class EMIAPScheduler : EMNetworkMessageScheduler
 	}
 
 	/// <summary>
-	/// Only one finalize request is ever in flight. A second receipt arriving meanwhile is dropped
+	/// Only one finalize request is ever in flight. A second receipt arriving meanwhile is recorded
 	/// here and is retried from mFinalizingReceipt by UpdateScheduling.
 	/// </summary>
 	private void SendFinalizeReceiptRequest(string receiptKey) {
-		// don't send multiple requests for the same receipt
-		if (mFinalizeReceiptRequests.Count > 0) {
-			return;
-		}
-
 		// Set before sending so validation stays blocked even if the request fails; a failure
 		// leaves this set and the timer resends it.
 		mFinalizingReceipt = receiptKey;
+
+		// don't send multiple requests at once
+		if (mFinalizeReceiptRequests.Count > 0) {
+			return;
+		}
 
 		EMGame game = EMGame.mainGame;
 		EMGameServerRequest request = new EMGameServerRequest(game.account.ephemeralName, game.account.durableName, "FinalizeReceipt", receiptKey);
@@ -448,7 +448,9 @@ public abstract class EMIAPScheduler : EMNetworkMessageScheduler
 		} else if (envelope.status == -2) {
 			InvalidatePurchase(pendingTransaction.transactionId);
 			mPendingTransactions.Remove(pendingTransaction);
-			mFinalizingReceipt = null;
+			if (receiptKey.Equals(mFinalizingReceipt)) {
+				mFinalizingReceipt = null;
+			}
 		}
 		mReceiptStatusRequests.Remove(request);
 	}

@@ -261,7 +261,7 @@ public class EMNetworkService
 			EMGame.mainGame.account.profileKey = profileKey;
 
 			// Clock sync up
-			double serverStartTime = double.Parse(serverTime);
+			double serverStartTime = double.Parse(serverTime, System.Globalization.CultureInfo.InvariantCulture);
 			EMClock.instance.SetServerTime(serverStartTime);
 			
             // The catalogue is rebuilt from scratch on every greeting, so a product the server
@@ -288,8 +288,9 @@ public class EMNetworkService
                 helloParsed( primaryResponse, clientProperties );
             }
 	    }
-	    catch( System.Exception )
+	    catch( System.Exception e )
 	    {
+	        UnityEngine.Debug.LogException( e );
 	        helloReceived = false;
 	    }
 	}

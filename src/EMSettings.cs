@@ -138,9 +138,9 @@ public class EMSettings
 			return defaultValue;
 		}
 		
-		// Parse uses the current culture and throws on malformed text rather than returning the
-		// default.
-		return float.Parse(stringValue);
+		// Settings are written with a dot, whatever the device's culture; malformed text throws
+		// rather than returning the default.
+		return float.Parse(stringValue, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	public int IntValue(string setting, int defaultValue = 0)

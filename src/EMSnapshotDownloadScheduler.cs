@@ -46,12 +46,11 @@ public abstract class EMSnapshotDownloadScheduler : EMNetworkMessageScheduler
 
 		// one of ephemeralName or durableName must be filled in
 		if (durableName != null || ephemeralName != null) {
-			// mSnapshotDownloadRequest is never assigned here, so the guard above does not stop
-			// overlapping downloads.
 			EMGameServerRequest request = new EMGameServerRequest(ephemeralName, durableName);
 			request.AddEnvelope("DownloadSnapshot", SnapshotsToDownload(), 1);
 			request.requestFailed += OnDownloadRequestFailed;
 			request.requestFinished += OnDownloadRequestFinished;
+			mSnapshotDownloadRequest = request;
 			SendRequest(request);
 		} else {
 			LoginRequired();
@@ -84,6 +83,7 @@ public abstract class EMSnapshotDownloadScheduler : EMNetworkMessageScheduler
 	}
 
 	private void OnDownloadRequestFailed(EMGameServerRequest request, EMGameServerRequestError error) {
+		mSnapshotDownloadRequest = null;
 		EMGame game = EMGame.mainGame;
 		// On -23 the durable name is dropped, account first and then pasteboard, and the request
 		// is retried with the next name in line.
@@ -98,7 +98,6 @@ public abstract class EMSnapshotDownloadScheduler : EMNetworkMessageScheduler
 			ClearEphemeralNameFromPasteboard();
 			SendRequest();
 		}
-		mSnapshotDownloadRequest = null;
 	}
 
 	public override void UpdateScheduling()

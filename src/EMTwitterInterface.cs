@@ -126,6 +126,7 @@ public class EMTwitterInterface : MonoBehaviour
 	
 	public bool ShowTwitterDialog(string initialText)
 	{
+		mTweetText = initialText;
 		int result = EMTwitterInterfaceShowTwitterDialog(initialText, gameObject.name);
 		
 		return result != 0;

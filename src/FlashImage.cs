@@ -26,9 +26,14 @@ public class FlashImage : MonoBehaviour {
 		mTimer -= Time.deltaTime;
 		if(mTimer < 0)
 		{
-			// Covers a sprite that was null at Start but has been assigned since.
+			// Covers a sprite that was null at Start but has been assigned since; with none yet,
+			// flashing waits for it.
 			if(mOriginalImage == null)
 			{
+				if(GetComponent<SpriteRenderer>().sprite == null)
+				{
+					return;
+				}
 				mOriginalImage = GetComponent<SpriteRenderer>().sprite.name;
 				mCurrentImage = mOriginalImage;
 			}

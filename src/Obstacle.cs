@@ -75,7 +75,7 @@ public class Obstacle : MonoBehaviour
 	
 	public Vector3 TargetPosition()
 	{	
-		return transform.position;
+		return mIsMoving ? mEndMove : transform.position;
 	}
 	
 	private Transform TileAtPosition(Vector3 position)

@@ -212,6 +212,7 @@ public class PlayerProgression : EMSimpleSerializableObject
 		musicEnabled = info.GetBoolean("MusicEnabled");
 		mLastRatedVersion = info.GetString("LastRatedVersion");
 		mLevelsSinceAppVersionChange = info.GetInt32("LevelsSinceAppVersionChange");
+		mAppUpdateDialogShown = info.GetBoolean("AppUpdateDialogShown");
 		mUnlockedAchievements = info.GetInt32("UnlockedAchievements");
 		
 /// @cond exclude from doxygen

@@ -85,7 +85,7 @@ public class SaveManager : MonoBehaviour {
                         EMNetworkService.instance.RestoreSchedulerData(((EMSerializableDictionary<string, object>) schedulers).dictionary);
                     }
                     Debug.Log ("Success!");
-                    success = true;
+                    success = account != null && progression != null;
                 } else {
                     Debug.Log ("Failure. Reason Unknown.");
                 }

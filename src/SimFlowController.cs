@@ -539,6 +539,7 @@ public class SimFlowController : MonoBehaviour {
 	public void FlashFadedOut()
 	{
 		UITweener.current.RemoveOnFinished(new EventDelegate(this, "FlashFadedOut"));
+		mAnimatingForLevelFinish = false;
 		GameObject levelCompleteMenu = GameObject.Find ("LevelCompleteMenu");
 		if (levelCompleteMenu != null) {
 			levelCompleteMenu.GetComponent<LevelCompleteMenu>().StartAnimations();
@@ -562,6 +563,7 @@ public class SimFlowController : MonoBehaviour {
 		
 		LevelMenu levelui = GameObject.Find ("LevelUI").GetComponent<LevelMenu>();
 		mHeartAnimationShown = true;
+		mAnimatingForLevelFinish = false;
 		
 		// destroy all the tweens
 		UITweener[] flashTweens = levelui.levelCompleteFlash.GetComponents<UITweener>();

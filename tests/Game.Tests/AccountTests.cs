@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -31,11 +32,12 @@ public class AccountTests : GameTest
 
 	/// <summary>
 	/// Starts the game on the device with this save folder, pointed at the server, up to the title
-	/// screen and its first Hello.
+	/// screen and its first Hello, asking for a needed snapshot download that often.
 	/// </summary>
-	private void Boot(string device)
+	private void Boot(string device, string secondsBetweenDownloads = "300")
 	{
 		Quit();
+		Resources.Load<EMSettingCollection>("EMSettings/Settings_001").settings.Find(s => s.name == "seconds_between_snapshot_download").baseValue = secondsBetweenDownloads;
 		Application.persistentDataPath = device;
 		Engine.Start("FrontLoader");
 		EMGameServerRequest.hostName = "127.0.0.1:" + mServer.Port;
@@ -201,7 +203,7 @@ public class AccountTests : GameTest
 	[Fact]
 	public void ADownloadTheServerAsksForHoldsTheOtherSchedulersBackAndReplacesTheProgress()
 	{
-		Boot(saveFolder);
+		Boot(saveFolder, "0"); // asked every frame, also while the download is under way
 		Progression().hints = 9;
 		EMNetworkService.instance.ForceScheduling<EMSnapshotUploadScheduler>(null);
 		Run(5);
@@ -215,7 +217,9 @@ public class AccountTests : GameTest
 		}
 		EMGameServerRequest.hostName = "127.0.0.1:" + mServer.Port;
 		EMNetworkService.instance.ForceScheduling<EMSnapshotUploadScheduler>(null);
-		Run(5);
+		Run(1);
+		Thread.Sleep(1100); // past the one-second floor between two asks, with the download under way
+		Run(4);
 		Assert.Equal(new[] { "UploadSnapshot -> 0", "DownloadSnapshot -> 0" }, ServerSaid("UploadSnapshot").Concat(ServerSaid("DownloadSnapshot")));
 		Assert.Equal("This game has been moved to another device.", DialogText("AlertDialog"));
 		Assert.Equal(1, Progression().hints);

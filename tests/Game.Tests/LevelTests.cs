@@ -34,6 +34,8 @@ public class LevelTests : LevelTest
 		Assert.Equal("UI_Icon_Solution_1Heart_Unsolved", Find("LevelCompleteMenu/Heart2").GetComponent<UISprite>().spriteName);
 		Assert.NotNull(Find("LevelCompleteMenu/NewSolution"));
 		Assert.Empty(Engine.errors);
+		TapTwoFrames();
+		Assert.Equal(Vector3.one, Find("LevelCompleteMenu/Heart1").transform.localScale);
 
 		Press("LevelCompleteMenu/ButtonNext", "OnClick");
 		Engine.RunSeconds(3f);
@@ -43,6 +45,31 @@ public class LevelTests : LevelTest
 		BootToTitle();
 		Assert.Equal(new List<int> { 1 }, progression.HeartSolutionsForLevel(1, 3));
 		Assert.Equal(4, progression.NumLevelsUnlocked(1));
+	}
+
+	private static void TapTwoFrames()
+	{
+		Engine.Touch();
+		Engine.Step();
+		Engine.Step();
+	}
+
+	[Fact]
+	public void ATapSkipsTheFinishAnimationToTheMenuOnlyOnce()
+	{
+		Load("Level_003", Solvable);
+		Drag("TILE_arrow_down", -250, 130);
+		Press("LevelUI/ButtonPlay", "OnClick");
+		for (int i = 0; i < 600 && sim.AreDialogsSafe(); i++)
+		{
+			Engine.Step();
+		}
+		TapTwoFrames();
+		Assert.NotNull(Find("LevelCompleteMenu"));
+		Engine.RunSeconds(1f);
+		TapTwoFrames();
+		Assert.Equal(Vector3.one, Find("LevelCompleteMenu/Heart1").transform.localScale);
+		Assert.Empty(Engine.errors);
 	}
 
 	[Theory]

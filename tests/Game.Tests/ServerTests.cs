@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GameServer;
@@ -63,7 +64,16 @@ public class ServerTests : GameTest
 		Assert.Empty(Engine.errors);
 
 		Quit();
-		Boot();
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR"); // a comma before the decimals
+		try
+		{
+			Boot();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal(onServer.DurableName, ServerAccount().DurableName);
 		Assert.Equal(onServer.EphemeralName, EMGame.mainGame.account.ephemeralName);
 		Assert.True(EMNetworkService.instance.helloReceived);
@@ -158,11 +168,19 @@ public class ServerTests : GameTest
 		Assert.Equal("Your account is under maintenance. Please try again later.", DialogText("ErrorDialog"));
 		Press("ErrorDialog/button_ok", "OnClick");
 
-		PointAt(Answering("{\"aut\":[1,0,0],\"vdm\":[{\"att\":{\"ord\":1},\"sta\":-1001,\"res\":0,\"pay\":[]}]}"));
+		int outOfDate = Answering("{\"aut\":[1,0,0],\"vdm\":[{\"att\":{\"ord\":1},\"sta\":-1001,\"res\":0,\"pay\":[]}]}");
+		PointAt(outOfDate);
 		Engine.Pause(false);
 		Run(5);
 		Assert.Equal("A new version of the game is available. Please update.", DialogText("AppUpdateDialog"));
 		Press("AppUpdateDialog/button_ok", "OnClick");
+		Engine.Pause(false);
+		Run(5);
+		Assert.Null(Find("AppUpdateDialog"));
+		EMGame.mainGame.GetComponent<SaveManager>().Save();
+		Quit();
+		Boot();
+		PointAt(outOfDate);
 		Engine.Pause(false);
 		Run(5);
 		Assert.Null(Find("AppUpdateDialog"));

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -43,6 +44,22 @@ public class SettingsTests : GameTest
 		Assert.Equal(10f, EMSettings.instance.FloatValue("speed"));
 		Screen.width = 960;
 		Assert.Equal(10, EMSettings.instance.IntValue("speed"));
+	}
+
+	[Fact]
+	public void ADecimalSettingReadsTheSameInEveryCulture()
+	{
+		Write("C_Decimal", "{ \"name\": \"ratio\", \"baseValue\": \"0.5\" }");
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma before the decimals
+		try
+		{
+			Assert.Equal(0.5f, EMSettings.instance.FloatValue("ratio"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

@@ -32,12 +32,15 @@ public class AccountTests : GameTest
 
 	/// <summary>
 	/// Starts the game on the device with this save folder, pointed at the server, up to the title
-	/// screen and its first Hello, asking for a needed snapshot download that often.
+	/// screen and its first Hello; given an interval, a needed snapshot download is asked that often.
 	/// </summary>
-	private void Boot(string device, string secondsBetweenDownloads = "300")
+	private void Boot(string device, string secondsBetweenDownloads = null)
 	{
 		Quit();
-		Resources.Load<EMSettingCollection>("EMSettings/Settings_001").settings.Find(s => s.name == "seconds_between_snapshot_download").baseValue = secondsBetweenDownloads;
+		if (secondsBetweenDownloads != null)
+		{
+			SetSetting("seconds_between_snapshot_download", secondsBetweenDownloads);
+		}
 		Application.persistentDataPath = device;
 		Engine.Start("FrontLoader");
 		EMGameServerRequest.hostName = "127.0.0.1:" + mServer.Port;

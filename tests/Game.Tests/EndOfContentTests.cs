@@ -17,7 +17,7 @@ public class EndOfContentTests : LevelTest
 	{
 		mServer.Log = TextWriter.Null;
 		mServer.Start();
-		Resources.Load<EMSettingCollection>("EMSettings/Settings_001").settings.Find(s => s.name == "server_host").baseValue = "127.0.0.1:" + mServer.Port;
+		SetSetting("server_host", "127.0.0.1:" + mServer.Port);
 		Engine.logged += mLines.Add;
 	}
 

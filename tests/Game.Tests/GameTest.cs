@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -98,6 +99,31 @@ public abstract class GameTest : IDisposable
 			target.SendMessage(method, argument);
 		}
 		Engine.Step();
+	}
+
+	/// <summary>
+	/// Changes a shipped setting until the next quit, which reloads the settings.
+	/// </summary>
+	protected static void SetSetting(string name, string value)
+	{
+		Resources.Load<EMSettingCollection>("EMSettings/Settings_001").settings.Find(s => s.name == name).baseValue = value;
+	}
+
+	/// <summary>
+	/// Runs the action on a device set to that culture.
+	/// </summary>
+	protected static void InCulture(string name, Action action)
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo(name);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	protected static PlayerProgression Progression()

@@ -37,7 +37,7 @@ public class PurchaseTests : GameTest
 	/// </summary>
 	private void Boot()
 	{
-		Resources.Load<EMSettingCollection>("EMSettings/Settings_001").settings.Find(s => s.name == "seconds_between_receipt_status").baseValue = "0";
+		SetSetting("seconds_between_receipt_status", "0");
 		Engine.Start("FrontLoader");
 		EMGameServerRequest.hostName = "127.0.0.1:" + mServer.Port;
 		Engine.RunSeconds(3f);

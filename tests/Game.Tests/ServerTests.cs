@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using GameServer;
@@ -64,16 +63,7 @@ public class ServerTests : GameTest
 		Assert.Empty(Engine.errors);
 
 		Quit();
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("fr-FR"); // a comma before the decimals
-		try
-		{
-			Boot();
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = culture;
-		}
+		InCulture("fr-FR", Boot); // a comma before the decimals
 		Assert.Equal(onServer.DurableName, ServerAccount().DurableName);
 		Assert.Equal(onServer.EphemeralName, EMGame.mainGame.account.ephemeralName);
 		Assert.True(EMNetworkService.instance.helloReceived);

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -50,16 +49,7 @@ public class SettingsTests : GameTest
 	public void ADecimalSettingReadsTheSameInEveryCulture()
 	{
 		Write("C_Decimal", "{ \"name\": \"ratio\", \"baseValue\": \"0.5\" }");
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma before the decimals
-		try
-		{
-			Assert.Equal(0.5f, EMSettings.instance.FloatValue("ratio"));
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = culture;
-		}
+		InCulture("de-DE", () => Assert.Equal(0.5f, EMSettings.instance.FloatValue("ratio"))); // a comma before the decimals
 	}
 
 	[Fact]

@@ -68,8 +68,8 @@ public class CinematicLevel50 : Cinematic
 		GameObject.Find("Level").GetComponent<SimFlowController>().maxSteps = -1;
 		// The two celebrating robots are deactivated before finishing, so they are not present
 		// when the level ends.
-		CinematicControllableEntity("robot_white").gameObject.SetActive(false);
-		CinematicControllableEntity("robot_black").gameObject.SetActive(false);
+		CinematicControllableEntity("robot_white").SetActive(false);
+		CinematicControllableEntity("robot_black").SetActive(false);
 		SetCinematicControlVariable("DISABLE_VICTORY", null);
 		SetCinematicControlVariable("IGNORE_CELEBRATE_EVENT", null);
 		SetCinematicControlVariable("LEVEL_DISABLE_HUD", null);

@@ -121,17 +121,17 @@ public class CinematicLevel51 : Cinematic
 	/// Brings one guard in at teleporter_right, walks it to goal_teleporter_1 and removes it;
 	/// bumping is off so the guards do not stop on each other.
 	/// </summary>
-	IEnumerator StreamGuard(string name)
+	IEnumerator StreamGuard(string guardID)
 	{
-		CinematicControllableEntity(name).GetComponent<Robot>().frozenForCinematic = true;
-        CinematicControllableEntity(name).GetComponent<Robot>().disableBump = true;
-		ShowRobotAtTeleporter(name, "teleporter_right");
+		CinematicControllableEntity(guardID).GetComponent<Robot>().frozenForCinematic = true;
+        CinematicControllableEntity(guardID).GetComponent<Robot>().disableBump = true;
+		ShowRobotAtTeleporter(guardID, "teleporter_right");
 		yield return StartCoroutine(WaitForElevatorIntroductionsToFinish());
 		// Unfrozen only after the arrival animation ends, so it does not move while still in the
 		// elevator.
-		CinematicControllableEntity(name).GetComponent<Robot>().frozenForCinematic = false;
-		yield return StartCoroutine(WaitForEntityToBeAtCinematicTile (name, "goal_teleporter_1"));
-		CinematicControllableEntity(name).GetComponent<Robot>().frozenForCinematic = true;
-		HideRobotAtTeleporter(name, "goal_teleporter_1");
+		CinematicControllableEntity(guardID).GetComponent<Robot>().frozenForCinematic = false;
+		yield return StartCoroutine(WaitForEntityToBeAtCinematicTile (guardID, "goal_teleporter_1"));
+		CinematicControllableEntity(guardID).GetComponent<Robot>().frozenForCinematic = true;
+		HideRobotAtTeleporter(guardID, "goal_teleporter_1");
 	}
 }

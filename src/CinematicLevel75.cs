@@ -9,10 +9,6 @@ using System.Collections.Generic;
 /// </summary>
 public class CinematicLevel75 : Cinematic
 {
-    public CinematicLevel75()
-    {
-    }
-
     /// <summary>
     /// Undoes every control variable and bubble that Play may have set, so the level is usable
     /// again if the scene is cut short at any step.
@@ -23,13 +19,13 @@ public class CinematicLevel75 : Cinematic
         SetCinematicControlVariable("LEVEL_DISABLE_HUD", null);
         SetCinematicControlVariable("DISABLE_CAPTURE", null);
 
-        Cinematic.HideSpeechBubble1();
-        Cinematic.HideLargeSpeechBubble(1);
-        Cinematic.HideLargeSpeechBubble(2);
-        Cinematic.HideLargeSpeechBubble(3);
+        HideSpeechBubble1();
+        HideLargeSpeechBubble(1);
+        HideLargeSpeechBubble(2);
+        HideLargeSpeechBubble(3);
 
         // Stops Play and any wait coroutines it started; steps after the current yield never run.
-        base.StopAllCoroutines();
+        StopAllCoroutines();
     }
 
     /// <summary>
@@ -37,8 +33,8 @@ public class CinematicLevel75 : Cinematic
     /// </summary>
     public IEnumerator Play(int startPoint = 0)
     {
-        yield return base.StartCoroutine(WaitForSceneToLoad("Level_075"));
-        yield return base.StartCoroutine(WaitForSimFlowControllerToInitialize());
+        yield return StartCoroutine(WaitForSceneToLoad("Level_075"));
+        yield return StartCoroutine(WaitForSimFlowControllerToInitialize());
 
         // Set before the robots can move, so reaching the goal during normal play does not trigger
         // victory ahead of the scripted finish.
@@ -49,7 +45,7 @@ public class CinematicLevel75 : Cinematic
         mControllableEntities = AllCinematicControllableEntities();
 
         SetupCinematicControllableVisibility();
-        yield return base.StartCoroutine(WaitForIntroSequenceToFinish());
+        yield return StartCoroutine(WaitForIntroSequenceToFinish());
 
         // Snapshot is taken after the intro and before the player's robots move, while the level
         // is still in its starting state.
@@ -57,8 +53,8 @@ public class CinematicLevel75 : Cinematic
 
         // Black is waited for first, then white; the scene continues only when both have reached
         // their stop tiles, in either order of arrival.
-        yield return base.StartCoroutine(WaitForEntityToBeAtStopTile("robot_black"));
-        yield return base.StartCoroutine(WaitForEntityToBeAtStopTile("robot_white"));
+        yield return StartCoroutine(WaitForEntityToBeAtStopTile("robot_black"));
+        yield return StartCoroutine(WaitForEntityToBeAtStopTile("robot_white"));
 
         // HUD and capture are switched off only after both robots have stopped, so the player
         // keeps control until the scene takes over.
@@ -75,9 +71,9 @@ public class CinematicLevel75 : Cinematic
 
         CinematicControllableEntity("robot_black").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
         CinematicControllableEntity("robot_white").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
-        Cinematic.ShowLargeSpeechBubble(1, CinematicControllableEntity("robot_black").gameObject, false, "<3", false);
+        ShowLargeSpeechBubble(1, CinematicControllableEntity("robot_black"), false, "<3", false);
         yield return new WaitForSeconds(2.0f);
-        Cinematic.HideLargeSpeechBubble(1);
+        HideLargeSpeechBubble(1);
         CinematicControllableEntity("robot_black").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, -1.0f));
         CinematicControllableEntity("robot_white").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, -1.0f));
 
@@ -85,7 +81,7 @@ public class CinematicLevel75 : Cinematic
         ShowRobotAtTeleporter("robot_guard_1", "teleporter_right");
         // Each pair of arrivals must finish before its movement string is assigned, or the robots
         // would start moving from inside the teleporter.
-        yield return base.StartCoroutine(WaitForElevatorIntroductionsToFinish());
+        yield return StartCoroutine(WaitForElevatorIntroductionsToFinish());
 
         // Non-blocking, so the dialog stays open while the guard pairs walk in;
         // WaitForStewartDialogToBeClosed below waits for it.
@@ -98,48 +94,48 @@ public class CinematicLevel75 : Cinematic
         StartSimulation();
         // Every walk is followed by StopSimulation once it settles, so the next pair can enter
         // without the earlier robots moving again.
-        yield return base.StartCoroutine(WaitForSimulationToSettle());
+        yield return StartCoroutine(WaitForSimulationToSettle());
         StopSimulation();
         CinematicControllableEntity("robot_edward").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
         CinematicControllableEntity("robot_guard_1").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
 
         ShowRobotAtTeleporter("robot_guard_2", "teleporter_left");
         ShowRobotAtTeleporter("robot_guard_3", "teleporter_right");
-        yield return base.StartCoroutine(WaitForElevatorIntroductionsToFinish());
+        yield return StartCoroutine(WaitForElevatorIntroductionsToFinish());
 
         CinematicControllableEntity("robot_guard_2").GetComponent<Robot>().cinematicMovement = "lls";
         CinematicControllableEntity("robot_guard_3").GetComponent<Robot>().cinematicMovement = "rruus";
         StartSimulation();
-        yield return base.StartCoroutine(WaitForSimulationToSettle());
+        yield return StartCoroutine(WaitForSimulationToSettle());
         StopSimulation();
         CinematicControllableEntity("robot_guard_2").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
         CinematicControllableEntity("robot_guard_3").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
 
         ShowRobotAtTeleporter("robot_guard_4", "teleporter_left");
         ShowRobotAtTeleporter("robot_guard_5", "teleporter_right");
-        yield return base.StartCoroutine(WaitForElevatorIntroductionsToFinish());
+        yield return StartCoroutine(WaitForElevatorIntroductionsToFinish());
 
         CinematicControllableEntity("robot_guard_4").GetComponent<Robot>().cinematicMovement = "ls";
         CinematicControllableEntity("robot_guard_5").GetComponent<Robot>().cinematicMovement = "rrrs";
         StartSimulation();
-        yield return base.StartCoroutine(WaitForSimulationToSettle());
+        yield return StartCoroutine(WaitForSimulationToSettle());
         StopSimulation();
         CinematicControllableEntity("robot_guard_4").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
         CinematicControllableEntity("robot_guard_5").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
 
         ShowRobotAtTeleporter("robot_guard_6", "teleporter_left");
         ShowRobotAtTeleporter("robot_guard_7", "teleporter_right");
-        yield return base.StartCoroutine(WaitForElevatorIntroductionsToFinish());
+        yield return StartCoroutine(WaitForElevatorIntroductionsToFinish());
 
         CinematicControllableEntity("robot_guard_6").GetComponent<Robot>().cinematicMovement = "urs";
         CinematicControllableEntity("robot_guard_7").GetComponent<Robot>().cinematicMovement = "rrs";
         StartSimulation();
-        yield return base.StartCoroutine(WaitForSimulationToSettle());
+        yield return StartCoroutine(WaitForSimulationToSettle());
         StopSimulation();
         CinematicControllableEntity("robot_guard_6").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
         CinematicControllableEntity("robot_guard_7").GetComponent<Robot>().ChangeDirection(new Vector2(0.0f, 1.0f));
 
-        yield return base.StartCoroutine(WaitForStewartDialogToBeClosed());
+        yield return StartCoroutine(WaitForStewartDialogToBeClosed());
 
         // Each turn or bubble is spaced by this delay; with 12 waits of 0.25 s the exchange below
         // lasts about 3 s.
@@ -151,31 +147,31 @@ public class CinematicLevel75 : Cinematic
         yield return new WaitForSeconds(standardWait);
         // Bubble slots 1 to 3 are each used once here and all cleared together once dialog 03 is
         // closed.
-        Cinematic.ShowLargeSpeechBubble(1, CinematicControllableEntity("robot_guard_2").gameObject, false, "<3", false);
+        ShowLargeSpeechBubble(1, CinematicControllableEntity("robot_guard_2"), false, "<3", false);
         yield return new WaitForSeconds(standardWait);
 
         CinematicControllableEntity("robot_guard_1").GetComponent<Robot>().ChangeDirection(new Vector2(1.0f, 0.0f));
         yield return new WaitForSeconds(standardWait);
         CinematicControllableEntity("robot_guard_3").GetComponent<Robot>().ChangeDirection(new Vector2(-1.0f, 0.0f));
         yield return new WaitForSeconds(standardWait);
-        Cinematic.ShowLargeSpeechBubble(2, CinematicControllableEntity("robot_guard_1").gameObject, false, "<3", false);
+        ShowLargeSpeechBubble(2, CinematicControllableEntity("robot_guard_1"), false, "<3", false);
         yield return new WaitForSeconds(standardWait);
 
         CinematicControllableEntity("robot_guard_7").GetComponent<Robot>().ChangeDirection(new Vector2(1.0f, 0.0f));
         yield return new WaitForSeconds(standardWait);
         CinematicControllableEntity("robot_guard_5").GetComponent<Robot>().ChangeDirection(new Vector2(-1.0f, 0.0f));
         yield return new WaitForSeconds(standardWait);
-        Cinematic.ShowLargeSpeechBubble(3, CinematicControllableEntity("robot_guard_7").gameObject, false, "<3", false);
+        ShowLargeSpeechBubble(3, CinematicControllableEntity("robot_guard_7"), false, "<3", false);
         yield return new WaitForSeconds(standardWait);
 
-        yield return base.StartCoroutine(ShowStewartDialog("[TEXT_075_03_XX]"));
-        Cinematic.HideLargeSpeechBubble(1);
-        Cinematic.HideLargeSpeechBubble(2);
-        Cinematic.HideLargeSpeechBubble(3);
+        yield return StartCoroutine(ShowStewartDialog("[TEXT_075_03_XX]"));
+        HideLargeSpeechBubble(1);
+        HideLargeSpeechBubble(2);
+        HideLargeSpeechBubble(3);
 
         CinematicControllableEntity("robot_guard_6").GetComponent<Robot>().cinematicMovement = "uurus";
         StartSimulation();
-        yield return base.StartCoroutine(WaitForSimulationToSettle());
+        yield return StartCoroutine(WaitForSimulationToSettle());
         StopSimulation();
         // Turned to face left toward the player's robots after walking up to them.
         CinematicControllableEntity("robot_guard_6").GetComponent<Robot>().ChangeDirection(new Vector2(-1.0f, 0.0f));
@@ -185,12 +181,12 @@ public class CinematicLevel75 : Cinematic
         CinematicControllableEntity("robot_black").GetComponent<Robot>().ChangeDirection(new Vector2(1.0f, 0.0f));
         yield return new WaitForSeconds(2.0f);
 
-        Cinematic.ShowSpeechBubble1(CinematicControllableEntity("robot_guard_6").gameObject, true, "<3", false);
+        ShowSpeechBubble1(CinematicControllableEntity("robot_guard_6"), true, "<3", false);
         CinematicControllableEntity("robot_black").GetComponent<Robot>().UpdateAnimationState(Robot.RobotAnimation.Lament, 1.0f);
 
         yield return new WaitForSeconds(3.0f);
 
-        yield return base.StartCoroutine(ShowStewartDialog("[TEXT_075_04_XX]"));
+        yield return StartCoroutine(ShowStewartDialog("[TEXT_075_04_XX]"));
 
         //victory time
         GameObject.Find("Level").GetComponent<SimFlowController>().FinishLevel(false, true);
@@ -202,7 +198,7 @@ public class CinematicLevel75 : Cinematic
         SetCinematicControlVariable("LEVEL_DISABLE_HUD", null);
         SetCinematicControlVariable("DISABLE_CAPTURE", null);
 
-        Cinematic.HideSpeechBubble1();
+        HideSpeechBubble1();
 
         // Destroys only this component; the level objects remain.
         Destroy(this);

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 
 public class DownloadSnapshotHelper
 {
-    public DownloadSnapshotHelper()
-    {
-    }
-
     /// <summary>
     /// Drops any queued requests except the one now in flight, so older ones cannot run after the
     /// download.

@@ -31,8 +31,7 @@ public class EMNativeDialogInterface : MonoBehaviour {
 	
 	private static int EMNativeDialogInterfaceShowMailDialog(string subject, string body, string recipient) {
 		using (var nativeInterfaceClass = new AndroidJavaClass("com.melrarex.rnlt.androidplugins.EMNativeDialogInterface")) {
-			int intResult = nativeInterfaceClass.CallStatic<int>("ShowMailDialog", subject, body, recipient);
-			return intResult;
+			return nativeInterfaceClass.CallStatic<int>("ShowMailDialog", subject, body, recipient);
 		}
 	}
 

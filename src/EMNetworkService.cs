@@ -16,7 +16,7 @@ public class EMNetworkService
     public event EMNetworkServiceHelloParsed helloParsed;
 
 
-    // private access modifier used to replicate lazy initialization of _instance
+    // private access modifier used to replicate lazy initialization of instance
     private static EMNetworkService mInstance = null;
     
     
@@ -206,9 +206,9 @@ public class EMNetworkService
 	{
 	    string level = UnityEngine.Application.loadedLevelName;
 	    // No messages are sent from these three scenes.
-	    bool doesNotEqualChallengeMenu = !(level.Equals("TransferMenu") || level.Equals("ChallengeCodeMenu") || level.Equals("FrontLoader"));
+	    bool isMessagingScene = !(level.Equals("TransferMenu") || level.Equals("ChallengeCodeMenu") || level.Equals("FrontLoader"));
 	    
-	    return !needSnapshotDownload && doesNotEqualChallengeMenu;
+	    return !needSnapshotDownload && isMessagingScene;
 	}
 	
 	public void ShowSpecificConnectivityErrorMessage()
@@ -261,8 +261,8 @@ public class EMNetworkService
 			EMGame.mainGame.account.profileKey = profileKey;
 
 			// Clock sync up
-			double serverStartTime = double.Parse(serverTime, System.Globalization.CultureInfo.InvariantCulture);
-			EMClock.instance.SetServerTime(serverStartTime);
+			double serverSeconds = double.Parse(serverTime, System.Globalization.CultureInfo.InvariantCulture);
+			EMClock.instance.SetServerTime(serverSeconds);
 			
             // The catalogue is rebuilt from scratch on every greeting, so a product the server
             // stops listing is no longer returned by IAPProductWithName.

@@ -7,8 +7,7 @@ using UnityEngine;
 public class EMPasteboardInterface : MonoBehaviour {
 	private static string EMPasteboardInterfaceGetValueWithName(string pasteboardName) {
 		using (var nativeInterfaceClass = new AndroidJavaClass("com.melrarex.rnlt.androidplugins.EMSharedPreferencesInterface")) {
-			string stringResult = nativeInterfaceClass.CallStatic<string>("GetSharedPreference", pasteboardName);
-			return stringResult;
+			return nativeInterfaceClass.CallStatic<string>("GetSharedPreference", pasteboardName);
 		}
 	}
 	

@@ -34,7 +34,7 @@ public class EMPlatformSpecificDataManager : MonoBehaviour {
 
 	}
 
-	// General utility method to determine what size asset bundle we should load when using EMPlatformSpecificAssetManager
+	// General utility method to determine what size asset bundle we should load when using EMPlatformSpecificDataManager
 	public int AssetSize() {
 		// Uses the longer screen side so orientation does not matter; example: 1136x640 gives
 		// 1136, so "2x" assets load.

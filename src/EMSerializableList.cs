@@ -46,9 +46,9 @@ public class EMSerializableList<T> : EMSimpleSerializableObject
 		// Reads back exactly count keys; the list is rebuilt here, not in the constructor.
 		for(int i = 0; i < count; i++)
 		{
-			T l = GetComplexValueFromSerializationInfo<T>(i.ToString());
+			T item = GetComplexValueFromSerializationInfo<T>(i.ToString());
 			
-			mList.Add(l);
+			mList.Add(item);
 		}
 	}
 }

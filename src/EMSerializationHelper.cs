@@ -39,7 +39,7 @@ public class EMSerializationHelper {
 		// The value is nested in the serialization info, so its own deserialization callback is
 		// run here by hand before it is used.
 		if (value is IDeserializationCallback) {
-		    IDeserializationCallback callback = (IDeserializationCallback) (object) value;
+		    IDeserializationCallback callback = (IDeserializationCallback) value;
 			callback.OnDeserialization(null);
 		}
 		return value;

@@ -14,7 +14,7 @@ public class EMStandardFlurryEventSender : MonoBehaviour
 	
 	virtual public void LogStandardFlurryEvent(string eventName, Dictionary<string, string> parameters)
 	{
-		var parameterDict = null as Dictionary<string, string>;
+		Dictionary<string, string> parameterDict;
 		
 		if (createStandardEventParameters != null)
 		{

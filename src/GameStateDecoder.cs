@@ -18,7 +18,7 @@ public class GameStateDecoder {
 		Dictionary<string,object> privateDictionary = Json.Deserialize(privateStateJSON) as Dictionary<string,object>;
 		
 		GameData gameData = EMGame.mainGame.GetComponent<GameData>();
-		PlayerProgression progression = (PlayerProgression) gameData.playerProgression;
+		PlayerProgression progression = gameData.playerProgression;
 
 		progression.hints = (int)(System.Int64)privateDictionary["hints"];
 		progression.extrasUnlocked = Convert.ToBoolean(privateDictionary["extrasUnlocked"]);
@@ -36,10 +36,10 @@ public class GameStateDecoder {
 			progression.ClearUnlockedAchievements();
 		}
 
-		Dictionary<string, object> privateSnapshots = (Dictionary<string, object>)privateDictionary ["chapters"];				
+		Dictionary<string, object> chapters = (Dictionary<string, object>)privateDictionary ["chapters"];				
 		
-		foreach(string key in privateSnapshots.Keys){			
-			string bitString = (string)privateSnapshots[key];
+		foreach(string key in chapters.Keys){			
+			string bitString = (string)chapters[key];
 			
 			int chapterNumber = int.Parse(key);
 			
@@ -50,10 +50,10 @@ public class GameStateDecoder {
 			
 		}
 			
-		object achievementGridObj = null;
-		privateDictionary.TryGetValue("achievements", out achievementGridObj);
-		if(achievementGridObj != null){
-			progression.ImportUnlockedAchievements((int)(System.Int64)achievementGridObj);
+		object achievementsValue = null;
+		privateDictionary.TryGetValue("achievements", out achievementsValue);
+		if(achievementsValue != null){
+			progression.ImportUnlockedAchievements((int)(System.Int64)achievementsValue);
 		}		
 		EMGame.mainGame.GetComponent<AchievementHelper>().UnlockedAchievementsInGameDataChanged();
 		

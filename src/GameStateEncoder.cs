@@ -101,9 +101,7 @@ public class GameStateEncoder
         var dict = EncodePrivateSnapshot();
         // The change check compares these JSON strings exactly, so the output has to be
         // deterministic for matching state.
-        var combinedData = Json.Serialize(dict);
-
-        return combinedData;
+        return Json.Serialize(dict);
     }
 
     // Parsed: read only
@@ -137,8 +135,6 @@ public class GameStateEncoder
     private string EncodeParsedSnapshotAsString()
     {
         var dict = EncodeParsedSnapshot();
-        var combinedData = Json.Serialize(dict);
-
-        return combinedData;
+        return Json.Serialize(dict);
     }
 }

@@ -57,8 +57,7 @@ public class ElectricTile : MonoBehaviour
 		// The name suffix is the persisted on/off state that a snapshot restore reads back, so it
 		// must be renamed before mIsActivated flips. Replace swaps every "on"/"off" in the name,
 		// not only the suffix.
-		string nextName = mIsActivated ? name.Replace("on", "off") : name.Replace("off", "on");
-		name = nextName;
+		name = mIsActivated ? name.Replace("on", "off") : name.Replace("off", "on");
 		
 		// The sprite is chosen from the state before the flip below, so the new grid image shows
 		// only once the flicker delay ends.

@@ -26,12 +26,12 @@ public class Hint : MonoBehaviour {
 		// auto-generate background
 		GameObject background = new GameObject("Background");
 		background.transform.parent = transform;
-		SpriteRenderer iPadPlaceHolder = background.AddComponent<SpriteRenderer>();
-		iPadPlaceHolder.sprite = EMPlatformSpecificDataManager.instance.SpriteWithName("Solution_ScreenFill");
+		SpriteRenderer spriteRenderer = background.AddComponent<SpriteRenderer>();
+		spriteRenderer.sprite = EMPlatformSpecificDataManager.instance.SpriteWithName("Solution_ScreenFill");
 		// Scaled up so the fill covers the whole screen behind the hint.
 		background.transform.localScale = new Vector3(300, 300, 1);
-		iPadPlaceHolder.sortingLayerName = "HintFloor";
-		iPadPlaceHolder.sortingOrder = -1;
+		spriteRenderer.sortingLayerName = "HintFloor";
+		spriteRenderer.sortingOrder = -1;
 		
 		// autogenerate tiles between hint squares that are occupied with tiles
 		GameObject floorTiles = GameObject.Find("FloorTiles");
@@ -47,9 +47,9 @@ public class Hint : MonoBehaviour {
 				GameObject solutionFloorWhite = new GameObject("Solution_Floor_White");
 				solutionFloorWhite.transform.parent = transform;
 				solutionFloorWhite.transform.position = tile.transform.position;
-				iPadPlaceHolder = solutionFloorWhite.AddComponent<SpriteRenderer>();
-				iPadPlaceHolder.sprite = EMPlatformSpecificDataManager.instance.SpriteWithName("Solution_Floor_White");
-				iPadPlaceHolder.sortingLayerName = "HintFloor";
+				spriteRenderer = solutionFloorWhite.AddComponent<SpriteRenderer>();
+				spriteRenderer.sprite = EMPlatformSpecificDataManager.instance.SpriteWithName("Solution_Floor_White");
+				spriteRenderer.sortingLayerName = "HintFloor";
 			}
 		}
 	}
@@ -78,9 +78,9 @@ public class Hint : MonoBehaviour {
 	}
 	
 	bool ImmovableTileExistsAtPosition(Vector3 position, Transform container){
-		Transform dragTile = Robot.TileAtPosition(position, container, true);
+		Transform tile = Robot.TileAtPosition(position, container, true);
 		// Only a tile with no DraggableTile component counts as immovable.
-		if(dragTile != null && dragTile.GetComponent<DraggableTile>() == null){
+		if(tile != null && tile.GetComponent<DraggableTile>() == null){
 			return true;
 		}
 		

@@ -41,7 +41,7 @@ public class LevelCompleteMenu : MonoBehaviour
 	void OnNextPressed()
 	{
 		SoundManager.mainSoundManager.PostEvent("playAccept");
-		if (mSimFlowController.LevelNumber() == 25)
+		if (mSimFlowController.LevelNumber() == ChapterProgression.NumLevels)
 		{
 			OnLevelSelectPressed();
 			return;

@@ -76,8 +76,8 @@ public class LevelPopupMenu : MonoBehaviour {
 		// Solutions stay hidden until the chapter 1 level 3 outro has been viewed, except on
 		// absolute level 3 itself.
 		bool hasViewedOutro = playerProgression.HasOutroBeenViewedForLevel(1, 3);
-		bool isFirstLevel = mSimFlowController.AbsoluteLevelNumber() == 3;
-		bool shouldLockHearts = !hasViewedOutro && !isFirstLevel;
+		bool isAbsoluteLevel3 = mSimFlowController.AbsoluteLevelNumber() == 3;
+		bool shouldLockHearts = !hasViewedOutro && !isAbsoluteLevel3;
 		levelStats.gameObject.SetActive(!shouldLockHearts);
 	}
 }

@@ -83,7 +83,7 @@ public class LevelSelectCell : MonoBehaviour {
 		
 		SoundManager.mainSoundManager.PostEvent("playSelect");
 		// 25 levels per chapter, e.g. chapter 2 level 3 gives 28 and scene "Level_028".
-		int absolutelevelNum = (chapterNum - 1) * 25 + levelNum;
+		int absolutelevelNum = (chapterNum - 1) * ChapterProgression.NumLevels + levelNum;
 		string levelName = "Level_" + absolutelevelNum.ToString().PadLeft(3, '0');
 		// Before the first outro is viewed, levels 1 and 2 route to the tutorial scenes; level 1
 		// also rewinds its cinematic without intro and outro.

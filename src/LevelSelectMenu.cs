@@ -19,7 +19,7 @@ public class LevelSelectMenu : MonoBehaviour {
 		transform.FindChild("Subtitle").GetComponent<UILabel>().text = EMStringHelper.LocalizeWithFormat(subtitleKey);
 		
 		PlayerProgression playerProgression = EMGame.mainGame.GetComponent<GameData>().playerProgression;
-		for (int i=0; i<25; i++ ) {			
+		for (int i=0; i<ChapterProgression.NumLevels; i++ ) {			
 			GameObject go = NGUITools.AddChild(grid.gameObject, levelSelectCell);
 			LevelSelectCell cell = go.GetComponent<LevelSelectCell>();
 			cell.label.text = "" + (i+1);
@@ -35,12 +35,12 @@ public class LevelSelectMenu : MonoBehaviour {
 		
 		// The total counts only unlocked levels, matching the cells that display hearts.
 		int numUnlocked = playerProgression.NumLevelsUnlocked(chapter);
-		int heartSolutions = 0;
+		int totalHeartSolutions = 0;
 		for (int i = 0; i < numUnlocked; i++) {
-			heartSolutions += playerProgression.HeartSolutionsForLevel(chapter, i+1).Count;
+			totalHeartSolutions += playerProgression.HeartSolutionsForLevel(chapter, i+1).Count;
 		}
 		
-		heartRatio.text = "" + heartSolutions;
+		heartRatio.text = "" + totalHeartSolutions;
 		// Repositions after all cells are added so the grid lays them out together.
 		grid.Reposition();
 	}

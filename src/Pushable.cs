@@ -28,24 +28,23 @@ public class Pushable : MonoBehaviour
 	{
 		// Speed never drops below 2, so a missing or small stored multiplier still finishes a move
 		// in at most half a second.
-		float permitSpeedBoost = Mathf.Max(2f, PlayerPrefs.GetFloat("speedMultiplier"));
-		mMoveProgress = Mathf.Min(1f, mMoveProgress + Time.deltaTime * permitSpeedBoost);
+		float speedMultiplier = Mathf.Max(2f, PlayerPrefs.GetFloat("speedMultiplier"));
+		mMoveProgress = Mathf.Min(1f, mMoveProgress + Time.deltaTime * speedMultiplier);
 
 		// wait for a while, then ease out toward the end
-		float easedMoveProgress = 0.65f;
+		float glideStartProgress = 0.65f;
 		// No movement is shown until progress passes 0.65; at the minimum speed of 2 per second
 		// that is a hold of about 0.33 s before the glide.
-		if (mMoveProgress > easedMoveProgress)
+		if (mMoveProgress > glideStartProgress)
 		{
-			float normalizedProgress = (mMoveProgress - easedMoveProgress) / (1f - easedMoveProgress);
+			float normalizedProgress = (mMoveProgress - glideStartProgress) / (1f - glideStartProgress);
 			normalizedProgress = Mathf.Min(1f, Mathf.Max(normalizedProgress, 0f));
 			// Cubic ease-out 1 + (t-1)^3: fast at first, slowing to a stop; t = 0.5 gives 0.875 of
 			// the way.
 			float f = normalizedProgress - 1f;
-			float output_linear = f * f * f + 1f;
-			output_linear = Mathf.Min(1f, Mathf.Max(output_linear, 0f));
-			Vector3 touchPosition = mStartMove + (mEndMove - mStartMove) * output_linear;
-			transform.position = touchPosition;
+			float easedProgress = f * f * f + 1f;
+			easedProgress = Mathf.Min(1f, Mathf.Max(easedProgress, 0f));
+			transform.position = mStartMove + (mEndMove - mStartMove) * easedProgress;
 
 			// Snaps to the exact end so float drift in the eased position never leaves the block
 			// off-grid.
@@ -101,8 +100,7 @@ public class Pushable : MonoBehaviour
 			else direction = new Vector2(-1f, 0f);
 
 			float pullDelta = TileData.tileSize;
-			var target = transform.position + new Vector3(direction.x * pullDelta, direction.y *	pullDelta, 0);
-			return target;
+			return transform.position + new Vector3(direction.x * pullDelta, direction.y *	pullDelta, 0);
 		}
 		
 		return Vector3.zero;
@@ -120,10 +118,10 @@ public class Pushable : MonoBehaviour
 			return false;
 
 		// make sure the next tile is clear
-		Transform nextTile = Robot.EntityAtPosition(NextTilePosition(), gameObject);
-		if (nextTile != null &&
-			!nextTile.gameObject.name.Contains("heart") &&
-			!nextTile.gameObject.name.Contains("Magnet")) return false;
+		Transform nextEntity = Robot.EntityAtPosition(NextTilePosition(), gameObject);
+		if (nextEntity != null &&
+			!nextEntity.gameObject.name.Contains("heart") &&
+			!nextEntity.gameObject.name.Contains("Magnet")) return false;
 
 		return true;
 	}

@@ -318,9 +318,9 @@ public class Robot : MonoBehaviour {
 		Transform nextTile = NextTile();
 		Vector3 otherIntendedPosition = other.IntendedPosition();
 		//next, its target must be near our next tile
-		bool isVerticalDistanceNearest = Mathf.Abs(otherIntendedPosition.x - nextTile.position.x) < TileData.tileSize + 1f;
-		bool isHorizontalDistanceNearest = Mathf.Abs(otherIntendedPosition.y - nextTile.position.y) < TileData.tileSize + 1f;
-		if(!isVerticalDistanceNearest || !isHorizontalDistanceNearest) {
+		bool isTargetXNearNextTile = Mathf.Abs(otherIntendedPosition.x - nextTile.position.x) < TileData.tileSize + 1f;
+		bool isTargetYNearNextTile = Mathf.Abs(otherIntendedPosition.y - nextTile.position.y) < TileData.tileSize + 1f;
+		if(!isTargetXNearNextTile || !isTargetYNearNextTile) {
 			return false;
 		}
 		
@@ -545,7 +545,7 @@ public class Robot : MonoBehaviour {
 				continue;
 			}
 			
-			var ourPosition = child.position;
+			var entityPosition = child.position;
 		
 			//if the roboto is falling or disabled, ignore it
 			Robot robot = child.GetComponent<Robot>();
@@ -558,17 +558,17 @@ public class Robot : MonoBehaviour {
 				
 				// Robots and pushables are matched by where they are heading, so a moving one
 				// already reserves its target tile.
-				ourPosition = robot.IntendedPosition();
+				entityPosition = robot.IntendedPosition();
 			}
 			
 			Pushable pushable = child.GetComponent<Pushable>();
 			if(pushable != null) {
-				ourPosition = pushable.IntendedPosition();	
+				entityPosition = pushable.IntendedPosition();	
 			}
 			
 			
-			if(Mathf.Abs(position.x - ourPosition.x) < 0.1
-			   && Mathf.Abs(position.y - ourPosition.y) < 0.1) {
+			if(Mathf.Abs(position.x - entityPosition.x) < 0.1
+			   && Mathf.Abs(position.y - entityPosition.y) < 0.1) {
 				return child;
 			}
 		}
@@ -589,15 +589,15 @@ public class Robot : MonoBehaviour {
 		var lrotation = transform.localRotation;
 		var rotationVector = lrotation.eulerAngles;
 		
-		if(rx.HasValue && rx.HasValue) {
+		if(rx.HasValue) {
 			rotationVector.x = rx.Value;	
 		}
 		
-		if(ry.HasValue && ry.HasValue) {
+		if(ry.HasValue) {
 			rotationVector.y = ry.Value;	
 		}
 		
-		if(rz.HasValue && rz.HasValue) {
+		if(rz.HasValue) {
 			rotationVector.z = rz.Value;	
 		}
 		
@@ -608,15 +608,15 @@ public class Robot : MonoBehaviour {
 	private void ChangeLocalScale(Transform transform, float? sx, float? sy, float? sz) {
 		var lscale = transform.localScale;
 		
-		if(sx.HasValue && sx.HasValue) {
+		if(sx.HasValue) {
 			lscale.x = sx.Value;	
 		}
 		
-		if(sy.HasValue && sy.HasValue) {
+		if(sy.HasValue) {
 			lscale.y = sy.Value;	
 		}
 		
-		if(sz.HasValue && sz.HasValue) {
+		if(sz.HasValue) {
 			lscale.z = sz.Value;	
 		}
 		
@@ -1053,8 +1053,7 @@ public class Robot : MonoBehaviour {
 		string imageName = "ROBOT_" + robotType + "_" + directionToUse;
 		
 		if(EMPlatformSpecificDataManager.instance != null) {
-			var image = EMPlatformSpecificDataManager.instance.SpriteWithName(imageName);
-			return image;
+			return EMPlatformSpecificDataManager.instance.SpriteWithName(imageName);
 		}
 		
 		return null;
@@ -1066,8 +1065,7 @@ public class Robot : MonoBehaviour {
 				                  * speedMultiplier));
 		
 		
-		Vector3 movement = mStartMove + (mEndMove - mStartMove) * mMoveProgress;
-		transform.position = movement;
+		transform.position = mStartMove + (mEndMove - mStartMove) * mMoveProgress;
 		
 		mCurrentTile = null;
 		mNextTile = null;
@@ -1085,8 +1083,7 @@ public class Robot : MonoBehaviour {
 				                  * speedMultiplier));
 		
 		
-		Vector3 movement = mStartFall + (mEndFall - mStartFall) * mFallProgress;
-		transform.position = movement;
+		transform.position = mStartFall + (mEndFall - mStartFall) * mFallProgress;
 		
 		mCurrentTile = null;
 		mNextTile = null;
@@ -1363,10 +1360,10 @@ public class Robot : MonoBehaviour {
 		
 		// A fresh glass tile cracks when the robot leaves it. A cracked one breaks.
 		if(tile.name.Equals("TILE_glass")) {
-			(tile.GetComponent<GlassTile>() as GlassTile).Crack();
+			tile.GetComponent<GlassTile>().Crack();
 		}
 		else if(tile.name.Equals("TILE_glasscracked")) {
-			(tile.GetComponent<GlassTile>() as GlassTile).Break();
+			tile.GetComponent<GlassTile>().Break();
 			EMGame.mainGame.GetComponent<GameData>().playerProgression.UnlockAchievement(AchievementInfo.Achievement.WalkingOnBrokenGlass);
 		}
 	}
@@ -1737,35 +1734,34 @@ public class Robot : MonoBehaviour {
 		//spawn a magnet above, in the direction we're facing
 		mCreatedMagnet = GameObject.Instantiate(magnet) as GameObject;
 		mCreatedMagnet.name = "Magnet";
-		var magnetTargetPosition = transform.position;
+		var magnetSpawnPosition = transform.position;
 		if(mDirection.y > 0.1f) {
-			var fxOffset = TileData.tileSize / 2;
-			magnetTargetPosition.y += fxOffset;
+			magnetSpawnPosition.y += TileData.tileSize / 2;
 		}
 		mCreatedMagnet.transform.parent = transform.parent;
-		mCreatedMagnet.transform.position = magnetTargetPosition;
+		mCreatedMagnet.transform.position = magnetSpawnPosition;
 		
 		var childAnim = mCreatedMagnet.transform.FindChild("MagnetSprite").GetComponent<Animator>();
 		int fxPrefabIndex = 0;
 		if(mDirection.y > 0.1f) {
-			string magnetAnimationPrefix = "MagnetObject_North_" + RobotColorNameForAnimation();
-			childAnim.Play(magnetAnimationPrefix);
+			string magnetAnimationName = "MagnetObject_North_" + RobotColorNameForAnimation();
+			childAnim.Play(magnetAnimationName);
 			fxPrefabIndex = 3;
 		}
 		else if(mDirection.y < -0.1f) {
-			string magnetAnimationPrefix = "MagnetObject_South_" + RobotColorNameForAnimation();
-			childAnim.Play(magnetAnimationPrefix);
+			string magnetAnimationName = "MagnetObject_South_" + RobotColorNameForAnimation();
+			childAnim.Play(magnetAnimationName);
 			fxPrefabIndex = 0;
 		}
 		else if(mDirection.x > 0.1f) {
-			string magnetAnimationPrefix = "MagnetObjectFire_EastWest_" + RobotColorNameForAnimation();
+			string magnetAnimationName = "MagnetObjectFire_EastWest_" + RobotColorNameForAnimation();
 			mCreatedMagnet.transform.localScale = new Vector3(-1, 1, 1);
-			childAnim.Play (magnetAnimationPrefix);
+			childAnim.Play (magnetAnimationName);
 			fxPrefabIndex = 2;
 		}
 		else if(mDirection.x < -0.1f) {
-			string magnetAnimationPrefix = "MagnetObjectFire_EastWest_" + RobotColorNameForAnimation();
-			childAnim.Play (magnetAnimationPrefix);
+			string magnetAnimationName = "MagnetObjectFire_EastWest_" + RobotColorNameForAnimation();
+			childAnim.Play (magnetAnimationName);
 			fxPrefabIndex = 1;
 		}
 		
@@ -1775,16 +1771,16 @@ public class Robot : MonoBehaviour {
 		mCreatedMagnetizeFX.name = "MagnetizeFX";
 		
 		//fire it at the next identified
-		var magnetize_firePosition = this.transform.position;
-		magnetize_firePosition.y += 80 + (mDirection.y*(TileData.tileSize / 1.5f));
+		var magnetizeFXPosition = this.transform.position;
+		magnetizeFXPosition.y += 80 + (mDirection.y*(TileData.tileSize / 1.5f));
 		if(mDirection.y > 0.1f) {
 			var fxOffset = TileData.tileSize / 2;
-			magnetize_firePosition.y += fxOffset;
+			magnetizeFXPosition.y += fxOffset;
 		}
 		
-		magnetize_firePosition.x += (mDirection.x*(TileData.tileSize / 1.5f));
+		magnetizeFXPosition.x += (mDirection.x*(TileData.tileSize / 1.5f));
 		mCreatedMagnetizeFX.transform.parent = transform.parent;
-		mCreatedMagnetizeFX.transform.position = magnetize_firePosition;
+		mCreatedMagnetizeFX.transform.position = magnetizeFXPosition;
 		
 		
 		// The firing effect shows for half a second before the magnet flies.
@@ -1803,15 +1799,15 @@ public class Robot : MonoBehaviour {
 		var travelTarget = mMagnetizationTarget;
 		// For a sideways pull, the magnet stops half a tile short of the target, on the side it
 		// came from. Its mirrored x scale keeps that correct when it faces right.
-		var magnetizationTargetPlaneNormal = (travelTarget - mCreatedMagnet.transform.position).normalized;
+		var directionToTarget = (travelTarget - mCreatedMagnet.transform.position).normalized;
 		if(!Mathf.Approximately(mDirection.x, 0)) {
-			travelTarget.x += magnetizationTargetPlaneNormal.x * (TileData.tileSize / 2) * mCreatedMagnet.transform.localScale.x;
+			travelTarget.x += directionToTarget.x * (TileData.tileSize / 2) * mCreatedMagnet.transform.localScale.x;
 		}
 		else {
 			travelTarget.x -= (TileData.tileSize / 2);
 		}
 		
-		TweenPosition.Begin(mCreatedMagnet.gameObject, 0.5f, travelTarget).AddOnFinished(new EventDelegate.Callback(OnFireMagnetFinished));
+		TweenPosition.Begin(mCreatedMagnet, 0.5f, travelTarget).AddOnFinished(new EventDelegate.Callback(OnFireMagnetFinished));
 	}
 	
 	void UpdateTractor() {
@@ -1886,7 +1882,7 @@ public class Robot : MonoBehaviour {
 		}
 		else {
 			SoundManager.mainSoundManager.PostEvent("playMagnetNoAttach");
-			TweenPosition.Begin(mCreatedMagnet.gameObject, 0.5f, this.transform.localPosition).AddOnFinished(new EventDelegate.Callback(OnReturnMagnetFinished));
+			TweenPosition.Begin(mCreatedMagnet, 0.5f, this.transform.localPosition).AddOnFinished(new EventDelegate.Callback(OnReturnMagnetFinished));
 		}
 	}
 	

@@ -11,7 +11,7 @@ public class RobotSprite : MonoBehaviour
 
 	private void Start()
 	{
-		mRobot = base.transform.parent.GetComponent<Robot>();
+		mRobot = transform.parent.GetComponent<Robot>();
 		mSimFlowController = GameObject.Find("Level").GetComponent<SimFlowController>();
 	}
 

@@ -51,20 +51,20 @@ public class RobotTextScrubber
         {
             for (int i = 0; i < mPronounMap.GetLength(0); i++)
             {
-                string pronoun = mPronounMap[i, 0];
+                string token = mPronounMap[i, 0];
                 // Rows whose token ends in "1}" use robot 1's pronoun choice; every other row uses
                 // robot 2's.
-                int index = pronoun.EndsWith("1}") ? 1 : 2;
-                PlayerProgression.RobotPronoun pronounType = index == 1
+                int robotNumber = token.EndsWith("1}") ? 1 : 2;
+                PlayerProgression.RobotPronoun pronounType = robotNumber == 1
                     ? playerProgression.robot1Pronoun
                     : playerProgression.robot2Pronoun;
 
-                // A value of 0 skips the row, so its token stays in the text unreplaced.
-                if ((int)pronounType > 0)
+                // None skips the row, so its token stays in the text unreplaced.
+                if (pronounType > PlayerProgression.RobotPronoun.None)
                 {
                     // A pronoun value above 6 would be outside the columns of this table.
-                    string value = mPronounMap[i, (int)pronounType];
-                    text = text.Replace(pronoun, value);
+                    string pronoun = mPronounMap[i, (int)pronounType];
+                    text = text.Replace(token, pronoun);
                 }
             }
         }

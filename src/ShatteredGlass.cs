@@ -42,8 +42,8 @@ public class ShatteredGlass : MonoBehaviour
 			GetComponent<SpriteRenderer>().sprite = null;
 			return;
 		}
-		int num = mFrame + 1;
-		string text = "Special_GlassTile_Broken_0" + num;
-		GetComponent<SpriteRenderer>().sprite = EMPlatformSpecificDataManager.instance.SpriteWithName(text);
+		int spriteNumber = mFrame + 1;
+		string spriteName = "Special_GlassTile_Broken_0" + spriteNumber;
+		GetComponent<SpriteRenderer>().sprite = EMPlatformSpecificDataManager.instance.SpriteWithName(spriteName);
 	}
 }

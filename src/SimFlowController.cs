@@ -202,18 +202,18 @@ public class SimFlowController : MonoBehaviour {
 		if (Application.loadedLevelName.Contains("T001")) {
 			return;
 		}
-		Transform mt = transform.FindChild("ManipulatableTiles");
-		Transform ft = transform.FindChild("FloorTiles");
+		Transform manipulatableTiles = transform.FindChild("ManipulatableTiles");
+		Transform floorTiles = transform.FindChild("FloorTiles");
 		// The first teleporter under ManipulatableTiles is the template for every goal elevator.
 		// The loop needs at least one teleporter there whenever a red stop tile exists.
-		Teleporter mt_0 = mt.GetComponentInChildren<Teleporter>();		
+		Teleporter templateTeleporter = manipulatableTiles.GetComponentInChildren<Teleporter>();		
 		int teleporterCount = 0;
-		foreach (Transform child in mt) {
+		foreach (Transform child in manipulatableTiles) {
 			if (!child.name.Equals("TILE_red_stop")) {
 				continue;
 			}
-			Teleporter t = ((GameObject) Instantiate (mt_0.gameObject)).GetComponent<Teleporter>();
-			t.transform.parent = ft;
+			Teleporter t = ((GameObject) Instantiate (templateTeleporter.gameObject)).GetComponent<Teleporter>();
+			t.transform.parent = floorTiles;
 			t.transform.position = child.position;
 			// Goal elevators are numbered 0. Each gets a unique cinematic ID in creation order,
 			// goal_teleporter_0, _1, and so on, so cinematics can address them.
@@ -333,23 +333,23 @@ public class SimFlowController : MonoBehaviour {
 	}
 	
 	void CheckAdjacentEnemyRobots() {
-		foreach (Robot o in mAllRobots) {
-			float distance = 1.0f;
-			if ((o.color == Robot.RobotColor.Red) && (!o.isMagnetized) && (!o.hasBeenDisabled) && (!o.isFalling) && (o.gameObject.activeSelf == true)) {
-				foreach (Robot k in mKeyRobots) {
-					if (k.isMagnetized) {
+		foreach (Robot enemy in mAllRobots) {
+			float captureMargin = 1.0f;
+			if ((enemy.color == Robot.RobotColor.Red) && (!enemy.isMagnetized) && (!enemy.hasBeenDisabled) && (!enemy.isFalling) && (enemy.gameObject.activeSelf == true)) {
+				foreach (Robot keyRobot in mKeyRobots) {
+					if (keyRobot.isMagnetized) {
 						continue;
 					}
-					float distToKeyRobot = EMMath.Distance2D(k.transform.position, o.transform.position);
+					float distToKeyRobot = EMMath.Distance2D(keyRobot.transform.position, enemy.transform.position);
 					// The capture radius is one tile plus 1.0 world unit. A key robot standing on
 					// a stop tile is never captured.
-					if (distToKeyRobot < TileData.tileSize + distance) {
-						Transform tt = k.CurrentTile();
-						if (tt != null && tt.name.Contains("stop")) {
+					if (distToKeyRobot < TileData.tileSize + captureMargin) {
+						Transform keyRobotTile = keyRobot.CurrentTile();
+						if (keyRobotTile != null && keyRobotTile.name.Contains("stop")) {
 							continue;
 						} else {
 							
-							k.Capture(o);	
+							keyRobot.Capture(enemy);	
 						}
 					}
 				}
@@ -465,10 +465,10 @@ public class SimFlowController : MonoBehaviour {
 		}
 		if (AbsoluteLevelNumber() == 100 && GameObject.Find("ROBOT_cin"))
 		{
-			GameObject blue = GameObject.Find("ROBOT_black");
-			worldPos += new Vector3(blue.transform.position.x,blue.transform.position.y,0);
-			GameObject gold = GameObject.Find("ROBOT_cin");
-			worldPos += new Vector3(gold.transform.position.x, gold.transform.position.y,0);
+			GameObject black = GameObject.Find("ROBOT_black");
+			worldPos += new Vector3(black.transform.position.x,black.transform.position.y,0);
+			GameObject cinematicRobot = GameObject.Find("ROBOT_cin");
+			worldPos += new Vector3(cinematicRobot.transform.position.x, cinematicRobot.transform.position.y,0);
 			worldPos /= 2;
 		}
 		else
@@ -485,13 +485,13 @@ public class SimFlowController : MonoBehaviour {
 		}
 		
 		worldPos.y += TileData.tileSize/2;
-		Vector3 cameraWorldPos = Camera.main.WorldToScreenPoint (worldPos);
-		Vector3 uiObjectSpacePos = UICamera.mainCamera.ScreenToWorldPoint(cameraWorldPos);
+		Vector3 screenPos = Camera.main.WorldToScreenPoint (worldPos);
+		Vector3 uiWorldPos = UICamera.mainCamera.ScreenToWorldPoint(screenPos);
 		
 		LevelMenu levelui = GameObject.Find ("LevelUI").GetComponent<LevelMenu>();
 		
 		levelui.levelCompleteOverlay.SetActive(true);
-		levelui.levelCompleteOverlay.transform.position = uiObjectSpacePos;
+		levelui.levelCompleteOverlay.transform.position = uiWorldPos;
 		// The overlay starts 30x and shrinks to 1 over one second.
 		levelui.levelCompleteOverlay.transform.localScale = new Vector3(30, 30, 1);
 		TweenScale.Begin(levelui.levelCompleteOverlay, 1f, Vector3.one).AddOnFinished(HeartOverlayAnimationComplete);
@@ -591,14 +591,14 @@ public class SimFlowController : MonoBehaviour {
 	IEnumerator StartLevelCompleteMenuAnimationsAfterDelay()
 	{
 		yield return 0;
-		UnityEngine.GameObject.Find("LevelCompleteMenu").GetComponent<LevelCompleteMenu>().StartAnimations();
+		GameObject.Find("LevelCompleteMenu").GetComponent<LevelCompleteMenu>().StartAnimations();
 	}
 	 
 	void UnlockChapterEndAchievement()
 	{
 		PlayerProgression playerProgression = EMGame.mainGame.GetComponent<GameData>().playerProgression;
 		// check if we need to unlock a chapter end achievement
-	    if (LevelNumber() == 25)
+	    if (LevelNumber() == ChapterProgression.NumLevels)
 	    {
 			int chapterNumber = ChapterNumber();
 			if (chapterNumber == 1)
@@ -627,7 +627,7 @@ public class SimFlowController : MonoBehaviour {
 		int numHeartSolutions = 0;
 		// Totals heart solutions over all 25 levels of the current chapter; the chapter
 		// achievement needs 75, that is, three per level.
-		for (int i = 0; i < 25; ++i)
+		for (int i = 0; i < ChapterProgression.NumLevels; ++i)
 		{
 			List<int> heartSolutions = playerProgression.HeartSolutionsForLevel(ChapterNumber(), i + 1);
 			numHeartSolutions += heartSolutions.Count;
@@ -1140,7 +1140,7 @@ public class SimFlowController : MonoBehaviour {
 		if (mLevelNumber == -1) {
 			// Maps the absolute level to 1..25 within its chapter; e.g. absolute 26 gives (25 %
 			// 25) + 1 = 1, and 50 gives (49 % 25) + 1 = 25.
-			mLevelNumber = (AbsoluteLevelNumber() - 1) % 25 + 1; 
+			mLevelNumber = (AbsoluteLevelNumber() - 1) % ChapterProgression.NumLevels + 1; 
 		}
 		return mLevelNumber;
 	}
@@ -1148,14 +1148,14 @@ public class SimFlowController : MonoBehaviour {
 	// Returns a number between 1-4 saying which type of level this is.
 	public int ChapterNumber() {
 		if (mChapterNumber == -1) {
-		  int levelNumber = AbsoluteLevelNumber();
+		  int absoluteLevelNumber = AbsoluteLevelNumber();
 			// Levels 1-25 are chapter 1, 26-50 chapter 2, 51-75 chapter 3, and everything from 76
 			// up is chapter 4.
-			if (levelNumber < 26) {
+			if (absoluteLevelNumber < 26) {
 				mChapterNumber = 1;
-			} else if (levelNumber < 51) {
+			} else if (absoluteLevelNumber < 51) {
 				mChapterNumber = 2;
-			} else if (levelNumber < 76) {
+			} else if (absoluteLevelNumber < 76) {
 				mChapterNumber = 3;
 			} else {
 				mChapterNumber = 4;
@@ -1334,8 +1334,8 @@ public class SimFlowController : MonoBehaviour {
 		float d_nearest = float.MaxValue;
 		Transform t_nearest = null;
 		
-		Transform mt = transform.FindChild("ManipulatableTiles");
-		foreach (Transform child in mt) {
+		Transform manipulatableTiles = transform.FindChild("ManipulatableTiles");
+		foreach (Transform child in manipulatableTiles) {
 			if (!child.name.Equals("TILE_red_stop")) {
 				continue;
 			}

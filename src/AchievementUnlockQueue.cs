@@ -125,13 +125,13 @@ public class AchievementUnlockQueue : MonoBehaviour
         if(mHoldTimer > 1)
         {
             const float bounceScale = 1.25f;
-            const float iconMaxScale = 1;
-            float scale = iconMaxScale;
+            const float iconRestScale = 1;
+            float scale = iconRestScale;
 
             if(mHoldTimer > 1.5)
             {
                 float alpha = (0.5f - ((float)mHoldTimer - 1.5f)) * 2;
-                scale = iconMaxScale + (bounceScale-iconMaxScale) * alpha;
+                scale = iconRestScale + (bounceScale-iconRestScale) * alpha;
                 popup.icon.alpha = alpha;
             }
             else
@@ -139,9 +139,9 @@ public class AchievementUnlockQueue : MonoBehaviour
                 popup.icon.spriteName = "UI_Icon_Achievement_Complete";
                 popup.icon.alpha = 1;
                 // Between 1.5 and 1 second left, the icon settles from 1.25 back to 1; at 1.25,
-                // alpha is 0.5 and scale is 1.125.
-                float alpha = (1.5f - (float)mHoldTimer) * 2;
-                scale = bounceScale + (1-bounceScale) * alpha;
+                // the progress is 0.5 and scale is 1.125.
+                float settleProgress = (1.5f - (float)mHoldTimer) * 2;
+                scale = bounceScale + (iconRestScale-bounceScale) * settleProgress;
             }
 
             scale = Mathf.Max(0, Mathf.Min(scale, bounceScale));

@@ -6,11 +6,11 @@ public class EMGUIDGenerator
     public static string GenerateUID()
     {
         int seconds = (int)(EMClock.instance.UntrustedSecondsSince1970());
-        int tenthsOfMilliseconds = (int)(Time.time * 1000);
+        int milliseconds = (int)(Time.time * 1000);
         
         int uniqueRandomNumber = Random.Range(0, int.MaxValue);
         string deviceModel = DeviceModelAsHexString();
-        StringBuilder builder = new StringBuilder(string.Format("{0}{1}{2}{3}", deviceModel, seconds.ToString("X"), tenthsOfMilliseconds.ToString("X"), uniqueRandomNumber.ToString("X")));
+        StringBuilder builder = new StringBuilder(string.Format("{0}{1}{2}{3}", deviceModel, seconds.ToString("X"), milliseconds.ToString("X"), uniqueRandomNumber.ToString("X")));
         while (builder.Length < 32)
         {
             builder.Append(Random.Range(0, int.MaxValue).ToString("X"));

@@ -33,12 +33,12 @@ public class EMStringHelper {
 		if (StringContainsInvalidEmailCharacters(email)) {
 			return false;
 		}
-		int indexOfAmpersand = email.IndexOf("@");
-		if (indexOfAmpersand == -1) {
+		int indexOfAtSign = email.IndexOf("@");
+		if (indexOfAtSign == -1) {
 			return false;
 		}
 		int indexOfLastDot = email.LastIndexOf(".");
-		if ((indexOfLastDot == -1) || (indexOfLastDot <= indexOfAmpersand)) {
+		if ((indexOfLastDot == -1) || (indexOfLastDot <= indexOfAtSign)) {
 			return false;
 		}
 		// A trailing dot leaves no domain suffix, so "a@b." is rejected.

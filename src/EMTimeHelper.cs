@@ -25,8 +25,7 @@ public class EMTimeHelper {
 		seconds /= 60;          // to minutes
 		seconds /= 60;          // to hours
 		seconds /= 24;          // to days
-		float days = seconds;
-		return days;
+		return seconds;
 	}
 
 	public static string FormatSecondsUsingTwoComponents(uint seconds) {

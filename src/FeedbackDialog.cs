@@ -14,9 +14,9 @@ public class FeedbackDialog : MonoBehaviour
 			&& !EMGame.mainGame.GetComponent<EMNativeDialogInterface>().ShowMailDialog(EMStringHelper.LocalizeWithFormat("[FEEDBACK]"), string.Empty, "feedback@studio.example")
 			&& EMNetworkService.instance.CanReachInternet()) // Only show dialog if you can reach the internet.
 		{
-			EMDialogCreator diaMaker = EMGame.mainGame.GetComponent<EMDialogCreator>();
-			EMModalDialog d = diaMaker.CreateDialog("FeedbackEntryDialog");
-			EMDialogQueue.mainQueue.ShowDialog(d);
+			EMDialogCreator dialogCreator = EMGame.mainGame.GetComponent<EMDialogCreator>();
+			EMModalDialog entryDialog = dialogCreator.CreateDialog("FeedbackEntryDialog");
+			EMDialogQueue.mainQueue.ShowDialog(entryDialog);
 		}
 	}
 }

@@ -26,8 +26,8 @@ public class FrontLoader : MonoBehaviour {
             scale = "1x";
         }
          
-        GameObject spriteObject = (GameObject) Resources.Load("Atlases/" + scale + "/UIAtlas" + scale);
-        UIAtlas atlas = spriteObject.GetComponent<UIAtlas>();
+        GameObject atlasObject = (GameObject) Resources.Load("Atlases/" + scale + "/UIAtlas" + scale);
+        UIAtlas atlas = atlasObject.GetComponent<UIAtlas>();
         referenceAtlas.replacement = atlas;
     }
 

@@ -457,9 +457,9 @@ public class PlayerProgression : EMSimpleSerializableObject
 	
 	public bool IsAchievementUnlocked(AchievementInfo.Achievement achievement)
 	{
-		int field = 1 << (int)achievement;
+		int achievementBit = 1 << (int)achievement;
 		
-		return ((mUnlockedAchievements & field) != 0);
+		return ((mUnlockedAchievements & achievementBit) != 0);
 	}
 	
 	/// <summary>

@@ -94,9 +94,9 @@ public class SoundManager : MonoBehaviour, SoundPlayer {
     }
 
     void OnSFXVolumeChanged(String eventName, System.Object data) {
-        bool enabled = EMGame.mainGame.GetComponent<GameData>().playerProgression.soundEnabled;
+        bool soundEnabled = EMGame.mainGame.GetComponent<GameData>().playerProgression.soundEnabled;
 
-        if (enabled) {
+        if (soundEnabled) {
             SetVariable("Volume_SFX", 1);
         } else {
             SetVariable("Volume_SFX", 0);

@@ -23,12 +23,12 @@ public class TransferMenu : MonoBehaviour
 		
 		// A remembered e-mail fills the field; with none, the session is flagged as a blank login
 		// so completion can be logged later.
-		string driftEmail = EMPasteboardInterface.GetValueFromPasteboard(EMSettings.instance.StringValue("email_pasteboard"));
-		if(driftEmail != null) {
-			mEmailEntryWidget.text = driftEmail;
+		string pasteboardEmail = EMPasteboardInterface.GetValueFromPasteboard(EMSettings.instance.StringValue("email_pasteboard"));
+		if(pasteboardEmail != null) {
+			mEmailEntryWidget.text = pasteboardEmail;
 			
 			UIInput emailInput = mEmailEntryWidget.GetComponent<UIInput>();
-			emailInput.value = driftEmail;
+			emailInput.value = pasteboardEmail;
 		} else {
 			EMFlurryInterface.LogEvent("blank_login");
 			mBlankLogin = true;
